@@ -422,7 +422,7 @@ public override int calculateNumberOfLines()
 private int weWantANoteLine(List<TPBaseObject> tracableObjects)
 {
     foreach (var obj in tracableObjects)
-        if (obj.objectType == TPBaseObject.EvteDexTypes.TPT_PIPE && !((TPPipeObject)obj).flowAdjustable)
+        if (obj.objectType == TPBaseObject.EvteDexTypes.TPT_Pipe && !((TPPipeObject)obj).flowAdjustable)
             return 1;
     return 0;
 }

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using NP.DXFLib;
-using NP3D = Net.Vallerex.Point3D;
+using NP3D;
 namespace PrisaBex
 {
 	/// <summary>
@@ -30,7 +29,7 @@ namespace PrisaBex
 			System.Drawing.Point imagePlace = new System.Drawing.Point(0, 0);
 			NP3D.Point3D placeAt = new NP3D.Point3D(placePoint.x, placePoint.y, placePoint.z);
 			System.Drawing.Rectangle imageRect = new System.Drawing.Rectangle(imagePlace, new System.Drawing.Size(outline.Size.Width, gridHeight));
-			CSVContents.AppendLine("Bill of Materials");
+			CSVContents.AppendLine("Sum of Pressure Loss Calculations");
 			imageRect.Y += gridHeight;
 			// Graphics and camera are null here. composeGrid only uses them when CSVContents is
 			// null.

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Xml;
 using System.Windows.Forms;
 using NP3D;
-using NetStd;
 
 namespace PrisaBex
 {
@@ -121,7 +120,7 @@ namespace PrisaBex
         }
 
 		protected void drawCell(Graphics g, NP3D.Camera c, string text, Rectangle cellRect, 
-								StringFormat sf, CellKind cellish, bool boldIt)
+								StringFormat sf, CellKind cellish, bool boldIt = false)
 		{
 			Rectangle textBounds = cellRect;
 
@@ -413,9 +412,9 @@ namespace PrisaBex
 		{
 			Point pt = c.point2DFromPoint3D(this.placePoint).asPoint;
 
-			// The size here comes from the pipe BOM layout. The extra half on both axes matches
-			// the 1.5 divisor in the scale formulas below.
-			Size hit = TPPipeBOMGrid.calculateBOMSize(doc);
+			// The size here comes from this grid's own layout, as calcOutlineAtCamera uses it. The
+			// extra half on both axes matches the 1.5 divisor in the scale formulas below.
+			Size hit = new Size(this.calculateWidth(), FONT_BASED_DETAIL_HEIGHT * this.calculateNumberOfLines());
 
 			Size calcSize = hit;
 

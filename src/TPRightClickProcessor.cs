@@ -5,12 +5,9 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Resources;
 
-using Util2;
 
-using NP1.API.Reporter;
 
 using NP3D;
-using NP3DNode;
 
 namespace PrisaBex
 {
@@ -225,7 +222,7 @@ namespace PrisaBex
 				{
 					drawingContextMenu.Items.Add(new ToolStripSeparator());
 
-					TPPipeObject pipeHit = (TPPipeObject)(snpObject)foundObject;
+					TPPipeObject pipeHit = (TPPipeObject)foundObject;
 					ToolStripMenuItem size = new ToolStripMenuItem("Size");
 					size.Tag = 0;
 					drawingContextMenu.Items.Add(size);
@@ -587,7 +584,7 @@ namespace PrisaBex
 
 		void size_Click(Object sender, EventArgs e)
 		{
-			TPPipeObject currentPipe = (TPPipeObject)(snpObject)(foundObject);
+			TPPipeObject currentPipe = (TPPipeObject)(foundObject);
 			EvteDexSizeObject newSizeObj = (EvteDexSizeObject)(((ToolStripMenuItem)sender).Tag);
 			// The "--Calculated--" entry has a null Tag, which is sent as diameter 0.
 			float newSize = (newSizeObj == null) ? 0 : newSizeObj.diameter;
@@ -690,7 +687,7 @@ namespace PrisaBex
 
 				labelDialog = new TPDiaLabelCompleted(owner);
 				labelDialog.caller = this;
-				labelDialog.workingLabel = (TPDwgLabel)(snpObject)(foundObject);
+				labelDialog.workingLabel = (TPDwgLabel)(foundObject);
 
 				labelDialog.setDialogFromCharacteristics();
 
