@@ -66,11 +66,12 @@ namespace PrisaBex
 						owner.clearSelection ();
 					if (hp == HitPoints.HP_Label)
 						obj.labelSelected = true;
-					else {
+					else
 						obj.selected = true;
-						obj.showResizeHandles = true;
-					}
 				}
+				// A report placed by its tool is selected without handles; a click shows them.
+				if (hp != HitPoints.HP_Label)
+					obj.showResizeHandles = true;
 				dragging = DragKind.DK_Move;
 				selectionChanged ();
 				return;

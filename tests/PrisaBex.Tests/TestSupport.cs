@@ -91,8 +91,10 @@ namespace PrisaBex.Tests
         {
             Answer(f => f.GetType().Name.Contains("MessageBox"), f =>
             {
+                // the message is drawn by the box itself, so it is read from the box's fields
                 if (seen != null)
-                    seen(string.Join("\n", Controls(f).Select(c => c.Text)));
+                    seen(string.Join("\n", f.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Where(field => field.FieldType == typeof(string)).Select(field => field.GetValue(f))));
                 Controls(f).OfType<Button>().First(b => b.Text.Replace("&", "") == buttonText).PerformClick();
             });
         }
