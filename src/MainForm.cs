@@ -257,6 +257,8 @@ namespace PrisaBex
             TPBaseObject target = (representation is TTLabelProperties) ?
                 ((TTLabelProperties)representation).represents.owner : ((TTObjectProperties)representation).represents;
             target.updateFromPropertyRepresentation();
+            if (target.pipeRunObject)
+                ourHappyControl.doc.invalidateSizing();
             ourHappyControl.recalculateAllOutlines();
             ourHappyControl.Invalidate();
             changeCnt++;

@@ -78,14 +78,15 @@ namespace PrisaBex.Tests
         }
 
         /// <summary>
-        /// A pipe from one free connection to another; size 0 is calculated.
+        /// A pipe from one free connection to another; size 0 is calculated. With no end
+        /// connection the pipe runs 3000 world units to the right and ends free.
         /// </summary>
         public TPPipeObject Pipe(TPConnectionPoint from, TPConnectionPoint to, float length, float size = 0)
         {
             TPPipeObject pipe = new TPPipeObject(doc);
             pipe.pipeIdentifier = "iron";
             pipe.startPoint = from.connection;
-            pipe.endPoint = to.connection;
+            pipe.endPoint = (to != null) ? to.connection : new Point3D(from.connection.x + 3000, from.connection.y, 0);
             pipe.length = length;
             pipe.diameter = (size == 0) ? 0.75f : size;
             pipe.flowAdjustable = (size == 0);
