@@ -323,7 +323,11 @@ namespace PrisaBex
         {
             if (propertyRepresentation is TTLabelProperties)
                 return objectLabel.updateFromPropertyRepresentation();
+            string oldPartNo = partNo;
             bool result = base.updateFromPropertyRepresentation();
+            // A regulator part number typed in by hand is kept by the sizing.
+            if (isRegulator && partNo != oldPartNo)
+                regulatorPartManuallySet = true;
             switch (propertyRepresentation)
             {
                 case TTConsumerProperties consumer:

@@ -9,7 +9,7 @@ namespace PrisaBex
 	/// so that DesignAttributionUpdateAction, recorded on OK, can capture the previous object for
 	/// undo.
 	/// </summary>
-	public class TPDesignAttributesDialog : Form
+	public class TPDesignAttributesDialog : TPDialogForm
 	{
 		public enum WhyWereRunningThisDialog { WWRTD_UpdatingOptions }
 
@@ -19,8 +19,6 @@ namespace PrisaBex
 		TPDesignAttributions copy;
 
 		private PropertyGrid grid;
-		private Button okButton;
-		private Button cancelButton;
 
 		public TPDesignAttributesDialog()
 		{
@@ -51,8 +49,6 @@ namespace PrisaBex
 		void InitializeComponent()
 		{
 			this.grid = new PropertyGrid();
-			this.okButton = new Button();
-			this.cancelButton = new Button();
 			this.SuspendLayout();
 
 			this.grid.Location = new Point(0, 0);
@@ -60,35 +56,12 @@ namespace PrisaBex
 			this.grid.Size = new Size(340, 330);
 			this.grid.TabIndex = 0;
 
-			this.okButton.Location = new Point(172, 340);
-			this.okButton.Name = "okButton";
-			this.okButton.Size = new Size(75, 23);
-			this.okButton.TabIndex = 1;
-			this.okButton.Text = "OK";
 			this.okButton.Click += new EventHandler(this.okButton_Click);
-
-			this.cancelButton.Location = new Point(253, 340);
-			this.cancelButton.Name = "cancelButton";
-			this.cancelButton.Size = new Size(75, 23);
-			this.cancelButton.TabIndex = 2;
-			this.cancelButton.Text = "Cancel";
 			this.cancelButton.Click += new EventHandler(this.cancelButton_Click);
 
-			this.AcceptButton = this.okButton;
-			this.CancelButton = this.cancelButton;
-			this.AutoScaleDimensions = new SizeF(6F, 13F);
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.ClientSize = new Size(340, 375);
 			this.Controls.Add(this.grid);
-			this.Controls.Add(this.okButton);
-			this.Controls.Add(this.cancelButton);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.ControlBox = false;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
+			this.finishDialog(new Size(340, 375), 1);
 			this.Name = "TPDesignAttributesDialog";
-			this.ShowIcon = false;
-			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.CenterScreen;
 			this.Text = "Design Information";
 			this.Load += new EventHandler(this.TPDesignAttributesDialog_Load);

@@ -8,15 +8,13 @@ namespace PrisaBex
 	/// Asks for a consumer appliance's load in MBTU. Reports through owner.loadDialogCompletion and
 	/// closes itself on OK and on Cancel.
 	/// </summary>
-	public class TPDiaApplLoad : Form
+	public class TPDiaApplLoad : TPDialogForm
 	{
 		public TPDiaResult owner;
 		float _consumption;
 
 		private Label loadLabel;
 		private NumericUpDown loadBox;
-		private Button okButton;
-		private Button cancelButton;
 
 		public TPDiaApplLoad()
 		{
@@ -50,8 +48,6 @@ namespace PrisaBex
 		{
 			this.loadLabel = new Label();
 			this.loadBox = new NumericUpDown();
-			this.okButton = new Button();
-			this.cancelButton = new Button();
 			((System.ComponentModel.ISupportInitialize)(this.loadBox)).BeginInit();
 			this.SuspendLayout();
 
@@ -68,36 +64,13 @@ namespace PrisaBex
 			this.loadBox.Size = new Size(100, 20);
 			this.loadBox.TabIndex = 0;
 
-			this.okButton.Location = new Point(49, 50);
-			this.okButton.Name = "okButton";
-			this.okButton.Size = new Size(75, 23);
-			this.okButton.TabIndex = 1;
-			this.okButton.Text = "OK";
 			this.okButton.Click += new EventHandler(this.okButton_Click);
-
-			this.cancelButton.Location = new Point(130, 50);
-			this.cancelButton.Name = "cancelButton";
-			this.cancelButton.Size = new Size(75, 23);
-			this.cancelButton.TabIndex = 2;
-			this.cancelButton.Text = "Cancel";
 			this.cancelButton.Click += new EventHandler(this.cancelButton_Click);
 
-			this.AcceptButton = this.okButton;
-			this.CancelButton = this.cancelButton;
-			this.AutoScaleDimensions = new SizeF(6F, 13F);
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.ClientSize = new Size(217, 85);
 			this.Controls.Add(this.loadLabel);
 			this.Controls.Add(this.loadBox);
-			this.Controls.Add(this.okButton);
-			this.Controls.Add(this.cancelButton);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.ControlBox = false;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
+			this.finishDialog(new Size(217, 85), 1);
 			this.Name = "TPDiaApplLoad";
-			this.ShowIcon = false;
-			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.Manual;
 			this.Text = "Appliance Load";
 			((System.ComponentModel.ISupportInitialize)(this.loadBox)).EndInit();

@@ -9,7 +9,7 @@ namespace PrisaBex
 	/// Asks for a new fitting's orientation and, for a manifold, its port count. Reports through
 	/// owner.loadDialogCompletion and closes itself on OK and on Cancel.
 	/// </summary>
-	public class TPDiaFittingAttr : Form
+	public class TPDiaFittingAttr : TPDialogForm
 	{
 		public TPDiaResult owner;
 		public string identifier { get; set; }
@@ -25,8 +25,6 @@ namespace PrisaBex
 		private ComboBox orientationBox;
 		private Label portLabel;
 		private NumericUpDown portBox;
-		private Button okButton;
-		private Button cancelButton;
 
 		public TPDiaFittingAttr()
 		{
@@ -81,8 +79,6 @@ namespace PrisaBex
 			this.orientationBox = new ComboBox();
 			this.portLabel = new Label();
 			this.portBox = new NumericUpDown();
-			this.okButton = new Button();
-			this.cancelButton = new Button();
 			((System.ComponentModel.ISupportInitialize)(this.portBox)).BeginInit();
 			this.SuspendLayout();
 
@@ -109,38 +105,15 @@ namespace PrisaBex
 			this.portBox.Size = new Size(60, 20);
 			this.portBox.TabIndex = 1;
 
-			this.okButton.Location = new Point(119, 80);
-			this.okButton.Name = "okButton";
-			this.okButton.Size = new Size(75, 23);
-			this.okButton.TabIndex = 2;
-			this.okButton.Text = "OK";
 			this.okButton.Click += new EventHandler(this.okButton_Click);
-
-			this.cancelButton.Location = new Point(200, 80);
-			this.cancelButton.Name = "cancelButton";
-			this.cancelButton.Size = new Size(75, 23);
-			this.cancelButton.TabIndex = 3;
-			this.cancelButton.Text = "Cancel";
 			this.cancelButton.Click += new EventHandler(this.cancelButton_Click);
 
-			this.AcceptButton = this.okButton;
-			this.CancelButton = this.cancelButton;
-			this.AutoScaleDimensions = new SizeF(6F, 13F);
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.ClientSize = new Size(287, 115);
 			this.Controls.Add(this.orientationLabel);
 			this.Controls.Add(this.orientationBox);
 			this.Controls.Add(this.portLabel);
 			this.Controls.Add(this.portBox);
-			this.Controls.Add(this.okButton);
-			this.Controls.Add(this.cancelButton);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.ControlBox = false;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
+			this.finishDialog(new Size(287, 115), 2);
 			this.Name = "TPDiaFittingAttr";
-			this.ShowIcon = false;
-			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.Manual;
 			this.Text = "Fitting";
 			((System.ComponentModel.ISupportInitialize)(this.portBox)).EndInit();

@@ -9,7 +9,7 @@ namespace PrisaBex
 	/// properties; workingLabel is never written. OK and Cancel report through
 	/// caller.labelDialogCompletion, and the caller closes the dialog.
 	/// </summary>
-	public class TPDiaLabelCompleted : Form
+	public class TPDiaLabelCompleted : TPDialogForm
 	{
 		public TPDiaLabelResult caller;
 		public TPDwgLabel workingLabel;
@@ -30,8 +30,6 @@ namespace PrisaBex
 		private Label alignLabel;
 		private ComboBox alignBox;
 		private CheckBox scaleWithWidthBox;
-		private Button okButton;
-		private Button cancelButton;
 
 		public TPDiaLabelCompleted(TPDrawingSurface owningSurface)
 		{
@@ -85,8 +83,6 @@ namespace PrisaBex
 			this.alignLabel = new Label();
 			this.alignBox = new ComboBox();
 			this.scaleWithWidthBox = new CheckBox();
-			this.okButton = new Button();
-			this.cancelButton = new Button();
 			((System.ComponentModel.ISupportInitialize)(this.sizeBox)).BeginInit();
 			this.SuspendLayout();
 
@@ -157,25 +153,9 @@ namespace PrisaBex
 			this.scaleWithWidthBox.TabIndex = 6;
 			this.scaleWithWidthBox.Text = "Font scales with the label's width";
 
-			this.okButton.Location = new Point(156, 252);
-			this.okButton.Name = "okButton";
-			this.okButton.Size = new Size(75, 23);
-			this.okButton.TabIndex = 7;
-			this.okButton.Text = "OK";
 			this.okButton.Click += new EventHandler(this.okButton_Click);
-
-			this.cancelButton.Location = new Point(237, 252);
-			this.cancelButton.Name = "cancelButton";
-			this.cancelButton.Size = new Size(75, 23);
-			this.cancelButton.TabIndex = 8;
-			this.cancelButton.Text = "Cancel";
 			this.cancelButton.Click += new EventHandler(this.cancelButton_Click);
 
-			this.AcceptButton = this.okButton;
-			this.CancelButton = this.cancelButton;
-			this.AutoScaleDimensions = new SizeF(6F, 13F);
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.ClientSize = new Size(324, 287);
 			this.Controls.Add(this.textLabel);
 			this.Controls.Add(this.textBox);
 			this.Controls.Add(this.fontLabel);
@@ -187,15 +167,8 @@ namespace PrisaBex
 			this.Controls.Add(this.alignLabel);
 			this.Controls.Add(this.alignBox);
 			this.Controls.Add(this.scaleWithWidthBox);
-			this.Controls.Add(this.okButton);
-			this.Controls.Add(this.cancelButton);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.ControlBox = false;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
+			this.finishDialog(new Size(324, 287), 7);
 			this.Name = "TPDiaLabelCompleted";
-			this.ShowIcon = false;
-			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.Manual;
 			this.Text = "Label";
 			((System.ComponentModel.ISupportInitialize)(this.sizeBox)).EndInit();

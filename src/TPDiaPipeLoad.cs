@@ -9,7 +9,7 @@ namespace PrisaBex
 	/// Asks for a new pipe's kind, length and size. A diameter of 0 means "Calculated" (sized later).
 	/// Reports through owner.loadDialogCompletion and closes itself on OK and on Cancel.
 	/// </summary>
-	public class TPDiaPipeLoad : Form
+	public class TPDiaPipeLoad : TPDialogForm
 	{
 		public TPDiaResult owner;
 		public string pipeIdentifier { get; set; }
@@ -28,8 +28,6 @@ namespace PrisaBex
 		private NumericUpDown lengthBox;
 		private Label sizeLabel;
 		private ComboBox sizeBox;
-		private Button okButton;
-		private Button cancelButton;
 
 		public TPDiaPipeLoad()
 		{
@@ -101,8 +99,6 @@ namespace PrisaBex
 			this.lengthBox = new NumericUpDown();
 			this.sizeLabel = new Label();
 			this.sizeBox = new ComboBox();
-			this.okButton = new Button();
-			this.cancelButton = new Button();
 			((System.ComponentModel.ISupportInitialize)(this.lengthBox)).BeginInit();
 			this.SuspendLayout();
 
@@ -141,40 +137,17 @@ namespace PrisaBex
 			this.sizeBox.Size = new Size(180, 21);
 			this.sizeBox.TabIndex = 2;
 
-			this.okButton.Location = new Point(119, 110);
-			this.okButton.Name = "okButton";
-			this.okButton.Size = new Size(75, 23);
-			this.okButton.TabIndex = 3;
-			this.okButton.Text = "OK";
 			this.okButton.Click += new EventHandler(this.okButton_Click);
-
-			this.cancelButton.Location = new Point(200, 110);
-			this.cancelButton.Name = "cancelButton";
-			this.cancelButton.Size = new Size(75, 23);
-			this.cancelButton.TabIndex = 4;
-			this.cancelButton.Text = "Cancel";
 			this.cancelButton.Click += new EventHandler(this.cancelButton_Click);
 
-			this.AcceptButton = this.okButton;
-			this.CancelButton = this.cancelButton;
-			this.AutoScaleDimensions = new SizeF(6F, 13F);
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.ClientSize = new Size(287, 145);
 			this.Controls.Add(this.kindLabel);
 			this.Controls.Add(this.kindBox);
 			this.Controls.Add(this.lengthLabel);
 			this.Controls.Add(this.lengthBox);
 			this.Controls.Add(this.sizeLabel);
 			this.Controls.Add(this.sizeBox);
-			this.Controls.Add(this.okButton);
-			this.Controls.Add(this.cancelButton);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.ControlBox = false;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
+			this.finishDialog(new Size(287, 145), 3);
 			this.Name = "TPDiaPipeLoad";
-			this.ShowIcon = false;
-			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.Manual;
 			this.Text = "Pipe";
 			((System.ComponentModel.ISupportInitialize)(this.lengthBox)).EndInit();

@@ -9,7 +9,7 @@ namespace PrisaBex
 	/// Edits displayDefaults (a clone of the document's) with one tab per object type. OK writes the
 	/// tabs back into the units and records DisplayDefaultsUpdateAction.
 	/// </summary>
-	public class TPDisplayDefaultsDialog : Form
+	public class TPDisplayDefaultsDialog : TPDialogForm
 	{
 		public MainForm owner;
 		public int lastTabIndex;
@@ -27,8 +27,6 @@ namespace PrisaBex
 			"Gas Source", "Pipe", "Appliance", "Regulator", "Fitting", "B.O.M.", "SOPL Report", "Title Block" };
 
 		private TabControl tabs;
-		private Button okButton;
-		private Button cancelButton;
 
 		public TPDisplayDefaultsDialog()
 		{
@@ -128,8 +126,6 @@ namespace PrisaBex
 		void InitializeComponent()
 		{
 			this.tabs = new TabControl();
-			this.okButton = new Button();
-			this.cancelButton = new Button();
 			this.SuspendLayout();
 
 			this.tabs.Location = new Point(8, 8);
@@ -137,35 +133,12 @@ namespace PrisaBex
 			this.tabs.Size = new Size(330, 265);
 			this.tabs.TabIndex = 0;
 
-			this.okButton.Location = new Point(182, 282);
-			this.okButton.Name = "okButton";
-			this.okButton.Size = new Size(75, 23);
-			this.okButton.TabIndex = 1;
-			this.okButton.Text = "OK";
 			this.okButton.Click += new EventHandler(this.okButton_Click);
-
-			this.cancelButton.Location = new Point(263, 282);
-			this.cancelButton.Name = "cancelButton";
-			this.cancelButton.Size = new Size(75, 23);
-			this.cancelButton.TabIndex = 2;
-			this.cancelButton.Text = "Cancel";
 			this.cancelButton.Click += new EventHandler(this.cancelButton_Click);
 
-			this.AcceptButton = this.okButton;
-			this.CancelButton = this.cancelButton;
-			this.AutoScaleDimensions = new SizeF(6F, 13F);
-			this.AutoScaleMode = AutoScaleMode.Font;
-			this.ClientSize = new Size(346, 315);
 			this.Controls.Add(this.tabs);
-			this.Controls.Add(this.okButton);
-			this.Controls.Add(this.cancelButton);
-			this.FormBorderStyle = FormBorderStyle.FixedDialog;
-			this.ControlBox = false;
-			this.MaximizeBox = false;
-			this.MinimizeBox = false;
+			this.finishDialog(new Size(346, 315), 1, rightMargin: 8, bottomMargin: 10);
 			this.Name = "TPDisplayDefaultsDialog";
-			this.ShowIcon = false;
-			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.CenterScreen;
 			this.Text = "Display Defaults";
 			this.ResumeLayout(false);

@@ -118,6 +118,17 @@ namespace PrisaBex.Tests
             Assert.True(pipe.flowAdjustable);
             Assert.Equal("P1", pipe.inventoryID);
             Assert.Equal(DrawingToolType.DTSelect, surface.drawingTool);
+
+            // press, drag and release draws one too; without Shift or Ctrl it turns a corner
+            menu("Draw", "Pipe");
+            okPipe(40, "1\"");
+            Ui.Drag(surface, 500, 300, 600, 350);
+            TPPipeObject dragged = surface.doc.tracObjects.OfType<TPPipeObject>().Last();
+            Assert.Equal(TPPipeObject.PipeDrawingTypes.PDTInDirect, dragged.pipeDrawingType);
+            Assert.Equal(new System.Drawing.Point(600, 350), screen(dragged.connectionPoints[1]));
+            Assert.False(dragged.flowAdjustable);
+            Assert.Equal(1f, dragged.diameter);
+            Assert.Equal("P2", dragged.inventoryID);
         }
 
         [Fact]
