@@ -150,7 +150,7 @@ namespace PrisaBex
             design.DropDownItems.Add(new ToolStripSeparator());
             design.DropDownItems.Add(item("&Gas Supply Options...", (s, e) => editGasSupplyOptions()));
             design.DropDownItems.Add(item("Si&zing Options...", (s, e) => editSizingOptions()));
-            design.DropDownItems.Add(item("&Display Defaults...", (s, e) => editDisplayDefaults(0)));
+            design.DropDownItems.Add(item("&Display Defaults...", (s, e) => editDisplayDefaults()));
             design.DropDownItems.Add(item("Design &Information...", (s, e) => editDesignInformation()));
             mainMenu.Items.Add(design);
 
@@ -432,11 +432,10 @@ namespace PrisaBex
             }
         }
 
-        void editDisplayDefaults(int firstTab)
+        void editDisplayDefaults()
         {
             TPDisplayDefaultsDialog dialog = new TPDisplayDefaultsDialog();
             dialog.owner = this;
-            dialog.lastTabIndex = firstTab;
             dialog.displayDefaults = (TPDisplayInfo)ourHappyControl.doc.displayDefaults.Clone();
             dialog.populateControls();
             dialog.ShowDialog();
