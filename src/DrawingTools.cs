@@ -248,6 +248,7 @@ namespace PrisaBex
                     newLabel.fontStyle = labelDialog.fontStyle;
                     newLabel.alignment = labelDialog.alignment;
                     newLabel.labelText = labelDialog.labelText;
+                    newLabel.fontScalesWithWidth = labelDialog.fontScalesWithWidth;
                     // Stores the chosen font settings so the next label starts from them.
                     owner.doc.lastFontStuff.pickFromLabel(newLabel);
                     // The outline is computed before the label is recorded, so the undo entry

@@ -313,6 +313,14 @@ namespace PrisaBex
         public void openFile(string path)
         {
             newDocument(TPDocumentWriter.openDocument(path), path);
+            // Objects saved with sizing problems are named once all loading has finished.
+            List<string> lines = new List<string>();
+            foreach (TPBaseObject o in ourHappyControl.doc.tracObjects)
+                if (o.hasResizeError)
+                    lines.Add(o.textIdentifierForErrorMsg());
+            if (lines.Count > 0)
+                MessageBox.Show(this, "These objects had sizing problems when the drawing was saved:" + Environment.NewLine +
+                    string.Join(Environment.NewLine, lines), "Pipe Sizing Problems");
         }
 
         public void saveFile(string path)

@@ -328,18 +328,15 @@ namespace PrisaBex
             // A regulator part number typed in by hand is kept by the sizing.
             if (isRegulator && partNo != oldPartNo)
                 regulatorPartManuallySet = true;
-            switch (propertyRepresentation)
+            if (propertyRepresentation is TTConsumerProperties)
+                consumption = ((TTConsumerProperties)propertyRepresentation).consumption;
+            else if (propertyRepresentation is TTSupplierProperties)
+                consumption = -((TTSupplierProperties)propertyRepresentation).capacity;
+            else if (propertyRepresentation is TTUserSetRegulatorProperties)
             {
-                case TTConsumerProperties consumer:
-                    consumption = consumer.consumption;
-                    break;
-                case TTSupplierProperties supplier:
-                    consumption = -supplier.capacity;
-                    break;
-                case TTUserSetRegulatorProperties regulator:
-                    regulatorOutletPressure = regulator.outputPressure;
-                    regulatorPressureDrop = regulator.outputPressureDrop;
-                    break;
+                TTUserSetRegulatorProperties regulator = (TTUserSetRegulatorProperties)propertyRepresentation;
+                regulatorOutletPressure = regulator.outputPressure;
+                regulatorPressureDrop = regulator.outputPressureDrop;
             }
             return result;
         }

@@ -27,7 +27,12 @@ namespace PrisaBex
 		/// dialog with no control box, icon or taskbar button. Call it inside the dialog's SuspendLayout:
 		/// set earlier (in a constructor), the AutoScale settings left the dialog unscaled under Mono.
 		/// </summary>
-		protected void finishDialog(Size clientSize, int buttonTabIndex, int rightMargin = 12, int bottomMargin = 12)
+		protected void finishDialog(Size clientSize, int buttonTabIndex)
+		{
+			finishDialog(clientSize, buttonTabIndex, 12, 12);
+		}
+
+		protected void finishDialog(Size clientSize, int buttonTabIndex, int rightMargin, int bottomMargin)
 		{
 			this.cancelButton.Location = new Point(clientSize.Width - rightMargin - this.cancelButton.Width,
 				clientSize.Height - bottomMargin - this.cancelButton.Height);

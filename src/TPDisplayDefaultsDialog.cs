@@ -137,7 +137,7 @@ namespace PrisaBex
 			this.cancelButton.Click += new EventHandler(this.cancelButton_Click);
 
 			this.Controls.Add(this.tabs);
-			this.finishDialog(new Size(346, 315), 1, rightMargin: 8, bottomMargin: 10);
+			this.finishDialog(new Size(346, 315), 1, 8, 10);
 			this.Name = "TPDisplayDefaultsDialog";
 			this.StartPosition = FormStartPosition.CenterScreen;
 			this.Text = "Display Defaults";

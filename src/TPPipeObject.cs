@@ -53,8 +53,7 @@ namespace PrisaBex
             objectType = EvteDexTypes.TPT_Pipe;
             requiredConnections = 2;
             pipeDrawingType = PipeDrawingTypes.PDTDirect;
-            pipeIdentifier = ownerDoc?.lastPipeIdentifier ?? "iron";
-            diameter = 0.75f;
+            pipeIdentifier = ownerDoc.lastPipeIdentifier;
             flowAdjustable = true;
             pipeColor = Color.Black;
             addConnectionPoint(new TPConnectionPoint(this, new Point3D(0, 0, 0),
@@ -69,12 +68,15 @@ namespace PrisaBex
         }
 
         /// <summary>
-        /// Standard size label of the sized diameter (or the set one before sizing), e.g. 3/4".
+        /// Standard size label of the sized diameter (or the set one before sizing), e.g. 3/4";
+        /// "Calculated" for a flow-adjustable pipe that sizing has not set.
         /// </summary>
         public string diameterForLabel
         {
             get
             {
+                if (flowAdjustable && !adjusted)
+                    return "Calculated";
                 float d = adjusted ? adjustedDiameter : diameter;
                 foreach (EvteDexSizeObject size in TracAvailableObjectLists.availableTracObjects.standardPipeSizes)
                     if (size.diameter == d)
@@ -335,7 +337,7 @@ namespace PrisaBex
                 return label;
             }
             TTPipeProperties props = new TTPipeProperties(name, partNo, objectLabel != null && objectLabel.visible,
-                objectKindForLabel(), length, (flowAdjustable && !adjusted) ? "Calculated" : diameterForLabel, inventoryID);
+                objectKindForLabel(), length, diameterForLabel, inventoryID);
             props.represents = this;
             if (save)
                 propertyRepresentation = props;
@@ -376,13 +378,15 @@ namespace PrisaBex
             if (!base.copyInXMLData(elem))
                 return false;
             pipeIdentifier = elem.GetAttribute("pipeIdentifier");
-            inventoryID = elem.Attributes["inventoryID"]?.Value;
+            if (elem.HasAttribute("inventoryID"))
+                inventoryID = elem.GetAttribute("inventoryID");
             length = float.Parse(elem.GetAttribute("length"));
             diameter = float.Parse(elem.GetAttribute("diameter"));
             flowAdjustable = elem.GetAttribute("flowAdjustable") == "y";
             adjusted = elem.GetAttribute("adjusted") == "y";
             adjustedDiameter = float.Parse(elem.GetAttribute("adjustedDiameter"));
-            sizingTableUsed = elem.Attributes["sizingTableUsed"]?.Value;
+            if (elem.HasAttribute("sizingTableUsed"))
+                sizingTableUsed = elem.GetAttribute("sizingTableUsed");
             pipeDrawingType = (PipeDrawingTypes)Enum.Parse(typeof(PipeDrawingTypes), elem.GetAttribute("drawingType"));
             return true;
         }

@@ -428,8 +428,12 @@ namespace PrisaBex
 					setFirstPipePoint(new Point (e.X, e.Y));
 				}
 			} else {
+				if (highlightedConnectionIllegal) {
+					// An illegal end beeps and abandons the pipe, as on a release.
+					System.Media.SystemSounds.Beep.Play();
+					resetTool ();
 				// Two pipes are never joined directly, and the pipe in progress is abandoned.
-				if ((highlightedConnectionPoint != null) &&
+				} else if ((highlightedConnectionPoint != null) &&
 				   (highlightedConnectionPoint.owner.objectType == TPBaseObject.EvteDexTypes.TPT_Pipe)) {
 					MessageBox.Show ("You can not connect two pipes without a fitting.", Application.ProductName, MessageBoxButtons.OK);
 					resetTool ();

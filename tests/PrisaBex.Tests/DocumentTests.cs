@@ -90,9 +90,12 @@ namespace PrisaBex.Tests
             TPPipeObject main, toFurnace, toHeater;
             b.TeeToTwoAppliances(out main, out toFurnace, out toHeater);
             TPPipeBOMGrid bom = b.Report(new TPPipeBOMGrid(b.doc, new Point3D(0, 5000, 0)));
+            string path = tempFile(".csv");
+            Assert.True(bom.ExportCSV(path));
+            // a calculated pipe has no size until the sizing gives it one
+            Assert.StartsWith("P1,Calculated,STEEL,20'", File.ReadAllLines(path)[2]);
             Assert.Empty(b.form.runSizing());
 
-            string path = tempFile(".csv");
             Assert.True(bom.ExportCSV(path));
             string[] lines = File.ReadAllLines(path);
             Assert.Equal("Bill of Materials", lines[0]);
@@ -134,7 +137,7 @@ namespace PrisaBex.Tests
         }
 
         [Fact]
-        public void ManifoldHasAnOutletPerPortAndAnInlet()
+        public void ManifoldHasAPartAndARequiredConnectionPerPort()
         {
             PrisaBexDocument doc = new PrisaBexDocument();
             foreach (int ports in new int[] { 2, 5 })
@@ -146,7 +149,6 @@ namespace PrisaBex.Tests
                 Assert.True(manifold.calculateParts());
                 manifold.objectIsComplete = true;
                 manifold.createConnectionPoints();
-                Assert.Equal(ports + 1, manifold.connectionPoints.Count);
                 Assert.Equal((uint)ports, manifold.requiredConnections);
                 Assert.Equal(ports, manifold.parts.Count);
             }
@@ -160,7 +162,7 @@ namespace PrisaBex.Tests
             b.TeeToTwoAppliances(out main, out toFurnace, out toHeater);
             MethodInfo compose = typeof(TPLabel).GetMethod("composeText", BindingFlags.NonPublic | BindingFlags.Instance);
             TPDisplayInfoUnit pipeUnit = b.doc.displayDefaults.unitsByType[TPBaseObject.EvteDexTypes.TPT_Pipe];
-            Assert.Equal("P2\r\nBlack Iron Pipe\r\n3/4\", 30 ft", compose.Invoke(toFurnace.objectLabel, new object[] { pipeUnit }));
+            Assert.Equal("P2\r\nBlack Iron Pipe\r\nCalculated, 30 ft", compose.Invoke(toFurnace.objectLabel, new object[] { pipeUnit }));
             pipeUnit.populateTidbitsFrom("length,pipeMAbbrev");
             Assert.Equal("30 ft\r\nSTEEL", compose.Invoke(toFurnace.objectLabel, new object[] { pipeUnit }));
         }

@@ -42,8 +42,12 @@ namespace PrisaBex.Tests
             Ui.Answer<TPDiaPipeLoad>(d =>
             {
                 Ui.Find<NumericUpDown>(d, "lengthBox").Value = (decimal)length;
-                ComboBox sizes = Ui.Find<ComboBox>(d, "sizeBox");
-                sizes.SelectedIndex = sizes.Items.IndexOf(size);
+                // a new pipe's dialog opens at "--Calculated--"
+                if (size != null)
+                {
+                    ComboBox sizes = Ui.Find<ComboBox>(d, "sizeBox");
+                    sizes.SelectedIndex = sizes.Items.IndexOf(size);
+                }
                 Ui.Find<Button>(d, "okButton").PerformClick();
             });
         }
@@ -68,11 +72,11 @@ namespace PrisaBex.Tests
             return surface.worldCamera.point2DFromPoint3D(cp.connection).asPoint;
         }
 
-        TPPipeObject drawPipe(System.Drawing.Point from, System.Drawing.Point to, float length, string size = "--Calculated--")
+        TPPipeObject drawPipe(System.Drawing.Point from, System.Drawing.Point to, float length)
         {
             menu("Draw", "Pipe");
             Ui.Click(surface, from.X, from.Y);
-            okPipe(length, size);
+            okPipe(length, null);
             Ui.Click(surface, to.X, to.Y);
             return surface.doc.tracObjects.OfType<TPPipeObject>().Last();
         }
@@ -157,6 +161,17 @@ namespace PrisaBex.Tests
             Assert.DoesNotContain(furnace, surface.doc.tracObjects);
             menu("Edit", "Redo");
             Assert.Same(furnace.connectionPoints[0], pipe.connectionPoints[1].linkedTo);
+
+            // a second click on a connection already linked is refused without the pipe dialog
+            TPApplianceObject heater = placeFurnace(326, 300, 40);
+            menu("Draw", "Pipe");
+            Timer ok = Ui.Answer<TPDiaPipeLoad>(d => Ui.Find<Button>(d, "okButton").PerformClick());
+            Ui.Click(surface, screen(heater.connectionPoints[0]).X, screen(heater.connectionPoints[0]).Y);
+            Ui.Click(surface, screen(furnace.connectionPoints[0]).X, screen(furnace.connectionPoints[0]).Y);
+            ok.Dispose();
+            Assert.Single(surface.doc.tracObjects.OfType<TPPipeObject>());
+            Assert.Same(pipe.connectionPoints[1], furnace.connectionPoints[0].linkedTo);
+            Assert.Null(heater.connectionPoints[0].linkedTo);
         }
 
         [Fact]
@@ -187,12 +202,13 @@ namespace PrisaBex.Tests
             Ui.Answer<TPDiaLabelCompleted>(d =>
             {
                 Ui.Find<TextBox>(d, "textBox").Text = "Kitchen";
+                Ui.Find<CheckBox>(d, "scaleWithWidthBox").Checked = false;
                 Ui.Find<Button>(d, "okButton").PerformClick();
             });
             Ui.Click(surface, 200, 200);
             TPDwgLabel label = surface.doc.tracObjects.OfType<TPDwgLabel>().Single();
             Assert.Equal("Kitchen", label.labelText);
-            Assert.True(label.fontScalesWithWidth);
+            Assert.False(label.fontScalesWithWidth);
             Assert.Equal(1000f, label.width, 1);
         }
 
@@ -261,7 +277,7 @@ namespace PrisaBex.Tests
             Ui.AnswerMessage("Yes");
             menu("Design", "Size Pipes");
             Assert.True(pipe.adjusted);
-            // 80 MBTU over 25 ft: the 30 ft row gives 95 for 1/2"
+            // 80 MBTU over 25 ft: the 30 ft row gives 94 for 1/2"
             Assert.Equal(0.5f, pipe.adjustedDiameter);
             Assert.Equal(PrisaBexDocument.SOPLDisclaimerResult.SOPL_Approved, surface.doc.sizingOptions.soplOptions);
 
@@ -292,6 +308,15 @@ namespace PrisaBex.Tests
             TPPipeObject pipe = surface.doc.tracObjects.OfType<TPPipeObject>().Single();
             Assert.Equal(TPBaseObject.EvteDexTypes.TPT_Appliance, pipe.connectionPoints[1].linkedTo.owner.objectType);
             Assert.Equal("PrisaBex - " + Path.GetFileNameWithoutExtension(path), form.Text);
+
+            // a drawing saved with sizing problems names them once it is open
+            placeFurnace(400, 400, 40);
+            form.runSizing();
+            form.saveFile(path);
+            string seen = null;
+            Ui.AnswerMessage("OK", text => seen = text);
+            form.openFile(path);
+            Assert.Contains("Gas Furnace", seen);
             File.Delete(path);
         }
 

@@ -26,7 +26,7 @@ namespace PrisaBex.Tests
             // loads summed toward the source; runs measured to the farthest appliance
             Assert.Equal(new float[] { 140, 100, 40 }, new float[] { main.workingLoad, toFurnace.workingLoad, toHeater.workingLoad });
             Assert.Equal(new float[] { 50, 50, 30 }, new float[] { main.workingLength, toFurnace.workingLength, toHeater.workingLength });
-            // natural gas, iron, 0.5 in. W.C. drop: at 50 ft 1/2" carries 72 and 3/4" 150; at 30 ft 1/2" carries 95
+            // natural gas, iron, 0.5 in. W.C. drop: at 50 ft 1/2" carries 72 and 3/4" 150; at 30 ft 1/2" carries 94
             Assert.Equal(0.75f, main.adjustedDiameter);
             Assert.Equal(0.75f, toFurnace.adjustedDiameter);
             Assert.Equal(0.5f, toHeater.adjustedDiameter);

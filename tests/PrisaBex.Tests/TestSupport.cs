@@ -63,12 +63,12 @@ namespace PrisaBex.Tests
         /// Waits, inside the modal loop of the dialog about to open, for a form of type T and
         /// hands it to answer.
         /// </summary>
-        public static void Answer<T>(Action<T> answer) where T : Form
+        public static Timer Answer<T>(Action<T> answer) where T : Form
         {
-            Answer(f => f is T, f => answer((T)f));
+            return Answer(f => f is T, f => answer((T)f));
         }
 
-        public static void Answer(Func<Form, bool> which, Action<Form> answer)
+        public static Timer Answer(Func<Form, bool> which, Action<Form> answer)
         {
             Timer timer = new Timer();
             timer.Interval = 50;
@@ -82,6 +82,7 @@ namespace PrisaBex.Tests
                 answer(open);
             };
             timer.Start();
+            return timer;
         }
 
         /// <summary>
