@@ -122,10 +122,9 @@ namespace PrisaBex
             int deltaX = System.Math.Abs(secondMousePoint.X - firstMousePoint.X);
             int deltaY = System.Math.Abs(secondMousePoint.Y - firstMousePoint.Y);
 
-            // Because this is an OR, a drag that is thin in either direction counts as a click.
-            // For example, 200 px right and 1 px down is a click whenever the hysteresis is 1 or
-            // more.
-            if ((deltaX <= MOUSE_UP_HYSTERESIS) || (deltaY <= MOUSE_UP_HYSTERESIS))
+            // Only a release near the press in both directions counts as a click. For example,
+            // 200 px right and 1 px down is a drag that sizes the label.
+            if ((deltaX <= MOUSE_UP_HYSTERESIS) && (deltaY <= MOUSE_UP_HYSTERESIS))
             {
                 // A click gives a label 100 screen pixels wide at the current zoom. Its height
                 // comes only from the vertical drift, so it is usually near zero, and its font
@@ -161,6 +160,7 @@ namespace PrisaBex
                 guideLine.Width = 2;
 
                 pe.Graphics.DrawRectangle(guideLine, trackingRectangle);
+                guideLine.Dispose();
             }
 
             if (trackingMouse)
@@ -172,9 +172,11 @@ namespace PrisaBex
                 float displayPixelScale = TPDrawingSurface.fontScaling * 12;
                 
                 //Dispay the string.
-                pe.Graphics.DrawString("Click or Click & Drag to draw a label.", //The text
-                                new Font("Microsoft Sans Serif", displayPixelScale * owner.worldCamera.displayScaling(dispScaling) * 15), //The Font
-                                new SolidBrush(Color.Red), //Pen
+                using (Font hintFont = new Font("Microsoft Sans Serif", displayPixelScale * owner.worldCamera.displayScaling(dispScaling) * 15))
+                using (Brush hintBrush = new SolidBrush(Color.Red))
+                    pe.Graphics.DrawString("Click or Click & Drag to draw a label.", //The text
+                                hintFont, //The Font
+                                hintBrush, //Pen
                                 mouseTracking);
             }
         }
@@ -224,14 +226,17 @@ namespace PrisaBex
             labelDialog.caller = this;
             labelDialog.workingLabel = newLabel;
             labelDialog.setDialogFromCharacteristics();
-            // The dialog sits 50 px up and left of the anchor, with its top kept at 5 or more.
-            Point position = owner.worldCamera.point2DFromPoint3D(firstPoint).asPoint;
+            // The dialog sits 50 px up and left of the anchor on the screen, with its top kept at 5
+            // or more.
+            Point position = owner.PointToScreen(owner.worldCamera.point2DFromPoint3D(firstPoint).asPoint);
             position.Offset(-50, -50);
             if (position.Y < 5)
                 position.Y = 5;
             labelDialog.Location = position;
-            // Modal. The outcome comes back through labelDialogCompletion via caller.
-            labelDialog.ShowDialog(owner);
+            // Modal. The outcome comes back through labelDialogCompletion via caller, and the
+            // closed dialog is disposed.
+            using (TPDiaLabelCompleted shown = labelDialog)
+                shown.ShowDialog(owner);
         }
 
         /// <summary>
@@ -374,6 +379,7 @@ namespace PrisaBex
                 Pen tracking = new Pen(doc.highLightColor);
                 tracking.Width = 2;
                 pe.Graphics.DrawRectangle(tracking, r);
+                tracking.Dispose();
             }
         }
     }
@@ -468,6 +474,7 @@ namespace PrisaBex
                 Pen tracking = new Pen(doc.highLightColor);
                 tracking.Width = 2;
                 pe.Graphics.DrawRectangle(tracking, r);
+                tracking.Dispose();
             }
         }
     }
@@ -561,6 +568,7 @@ namespace PrisaBex
                 Pen tracking = new Pen(doc.highLightColor);
                 tracking.Width = 2;
                 pe.Graphics.DrawRectangle(tracking, r);
+                tracking.Dispose();
             }
         }
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Xml;
 using NP3D;
 
@@ -350,13 +351,13 @@ namespace PrisaBex
             base.copyIntoXmlElement(doc, baseElement);
             placePoint.createXmlElement(doc, baseElement, "placePt");
             TPDocumentWriter.AddAttributeToElement(doc, baseElement, "kind", applianceKind);
-            TPDocumentWriter.AddAttributeToElement(doc, baseElement, "consumption", consumption.ToString());
+            TPDocumentWriter.AddAttributeToElement(doc, baseElement, "consumption", consumption.ToString(CultureInfo.InvariantCulture));
             if (regulatorOutletPressure != 0)
-                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "regulatorOutletPressure", regulatorOutletPressure.ToString());
+                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "regulatorOutletPressure", regulatorOutletPressure.ToString(CultureInfo.InvariantCulture));
             if (regulatorPressureDrop != 0)
-                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "regulatorPressureDrop", regulatorPressureDrop.ToString());
+                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "regulatorPressureDrop", regulatorPressureDrop.ToString(CultureInfo.InvariantCulture));
             if (regulatorPipeDiameter != 0)
-                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "regulatorPipeDiameter", regulatorPipeDiameter.ToString());
+                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "regulatorPipeDiameter", regulatorPipeDiameter.ToString(CultureInfo.InvariantCulture));
             if (regulatorPartManuallySet)
                 TPDocumentWriter.AddAttributeToElement(doc, baseElement, "regulatorPartManuallySet", "y");
         }
@@ -369,16 +370,16 @@ namespace PrisaBex
             placePoint.copyInXMLData((XmlElement)elem.SelectSingleNode("placePt"));
             // The kind resets the catalogue defaults, so it goes before the saved values.
             applianceKind = elem.GetAttribute("kind");
-            consumption = float.Parse(elem.GetAttribute("consumption"));
+            consumption = float.Parse(elem.GetAttribute("consumption"), CultureInfo.InvariantCulture);
             XmlAttribute attr = elem.Attributes["regulatorOutletPressure"];
             if (attr != null)
-                regulatorOutletPressure = float.Parse(attr.Value);
+                regulatorOutletPressure = float.Parse(attr.Value, CultureInfo.InvariantCulture);
             attr = elem.Attributes["regulatorPressureDrop"];
             if (attr != null)
-                regulatorPressureDrop = float.Parse(attr.Value);
+                regulatorPressureDrop = float.Parse(attr.Value, CultureInfo.InvariantCulture);
             attr = elem.Attributes["regulatorPipeDiameter"];
             if (attr != null)
-                regulatorPipeDiameter = float.Parse(attr.Value);
+                regulatorPipeDiameter = float.Parse(attr.Value, CultureInfo.InvariantCulture);
             regulatorPartManuallySet = elem.GetAttribute("regulatorPartManuallySet") == "y";
 
             TracApplianceObject proto = TracAvailableObjectLists.availableTracObjects.prototypeAppliance(applianceKind);

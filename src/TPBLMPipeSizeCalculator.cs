@@ -14,6 +14,8 @@ namespace PrisaBex {
         private List<TPApplianceObject> leaves = new List<TPApplianceObject>();
         private List<TPPipeObject> pipesToSize = new List<TPPipeObject>();
         private List<TPApplianceObject> regulatorsToTest = new List<TPApplianceObject>();
+        // fittings already searched by the current regulator search, so a loop is walked once
+        private HashSet<TPBaseObject> chasedFittings = new HashSet<TPBaseObject>();
 
         public TPBLMPipeSizeCalculator(TPDrawingSurface ourOwner) {
             this.owner = ourOwner;
@@ -183,6 +185,7 @@ namespace PrisaBex {
             while (index < this.regulatorsToTest.Count) {
                 TPApplianceObject regulator = this.regulatorsToTest[index];
                 if (!regulator.regulatorTested) {
+                    this.chasedFittings.Clear();
                     RegulatorTestResult firstResult = this.ChaseUpTheConnection(regulator.connectionPoints[0]);
                     // Starts as HitSource so a second search that never runs does not count as
                     // meeting an untested regulator below.
@@ -194,6 +197,7 @@ namespace PrisaBex {
                     }
 
                     if (!regulator.regulatorTested) {
+                        this.chasedFittings.Clear();
                         secondResult = this.ChaseUpTheConnection(regulator.connectionPoints[1]);
                         if (secondResult == RegulatorTestResult.RTR_HitSource) {
                             regulator.connectionPoints[0].type = TPConnectionPoint.ConnectionTypes.CT_Supplier;
@@ -297,7 +301,7 @@ namespace PrisaBex {
 
             // Reaching a regulator from below sets its flag, because its load only becomes known
             // after the leaves under it are walked. Flagged leaves are walked again, and the loop
-            // repeats while a leaf is still flagged after its own walk.
+            // repeats after any walk, since a walk flags the regulator above it.
             bool recalculate = true;
             while (recalculate) {
                 recalculate = false;
@@ -307,7 +311,7 @@ namespace PrisaBex {
                         if (!result) {
                             return result;
                         }
-                        recalculate |= leaf.regulatorNeedsRecalculation;
+                        recalculate = true;
                     }
                 }
             }
@@ -526,8 +530,13 @@ namespace PrisaBex {
 
                     case TPApplianceObject.ApplianceClass.AC_Regulator:
                     case TPApplianceObject.ApplianceClass.AC_UserSetRegulator:
+                        // As in pass 2, a user-set regulator uses its own outlet pressure and drop.
                         pressure = this.owner.doc.docOptions.defaultRegulatorOutput;
                         source.workingMinPressure = pressure - this.owner.doc.docOptions.defaultRegulatorPressureDrop;
+                        if (source.appClass == TPApplianceObject.ApplianceClass.AC_UserSetRegulator) {
+                            pressure = source.regulatorOutletPressure;
+                            source.workingMinPressure = pressure - source.regulatorPressureDrop;
+                        }
                         break;
                 }
 
@@ -580,8 +589,9 @@ namespace PrisaBex {
         }
 
         /// <summary>
-        /// Searches away from a regulator through pipes and fittings for a supplier. Nothing is
-        /// marked here, so the downstream walk in pass 1 is unaffected.
+        /// Searches away from a regulator through pipes and fittings for a supplier. Only
+        /// chasedFittings records what was searched, so the downstream walk in pass 1 is
+        /// unaffected.
         /// </summary>
         private RegulatorTestResult ChaseUpTheConnection(TPConnectionPoint connectionToFollow) {
             if (connectionToFollow.linkedTo == null) {
@@ -620,6 +630,10 @@ namespace PrisaBex {
 
             if (next.objectType == TPBaseObject.EvteDexTypes.TPT_PipeFitting) {
                 RegulatorTestResult overall = RegulatorTestResult.RTR_StruckOut;
+                // a fitting met again closes a loop, which has been searched already
+                if (!this.chasedFittings.Add(next)) {
+                    return overall;
+                }
                 foreach (TPConnectionPoint point in next.otherConnections(connectionToFollow.linkedTo)) {
                     if (point.linkedTo == null) {
                         continue;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Drawing;
+using System.Globalization;
 using NP3D;
 
 namespace PrisaBex
@@ -834,23 +835,23 @@ namespace PrisaBex
 
             // scale factor
             if (this.scale != DEFAULT_SCALE_VALUE)
-                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "scale", this.scale.ToString());
+                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "scale", this.scale.ToString(CultureInfo.InvariantCulture));
 
             // This is pretty pipe specific, but it causes no harm to write it on all
             // objects.  We would have to force-calculate for each object class to not have any
             // sizings, though, because after calculation, nulls can't be differentiated from calculated
             // zero values during normal use.
             if (this.workingLength != 0)
-                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "calcedLength", this.workingLength.ToString());
+                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "calcedLength", this.workingLength.ToString(CultureInfo.InvariantCulture));
             // Zero-valued sizing results are left out of the file. copyInXMLData reads a missing
             // attribute as 0, so a zero still round-trips to zero.
             if (this.workingLoad != 0)
-                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "calcedLoad", this.workingLoad.ToString());
+                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "calcedLoad", this.workingLoad.ToString(CultureInfo.InvariantCulture));
             if (this.workingMaxSingleLoad != 0)
-                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "calcedMaxSingleLoad", this.workingMaxSingleLoad.ToString());
+                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "calcedMaxSingleLoad", this.workingMaxSingleLoad.ToString(CultureInfo.InvariantCulture));
             // works like the calc-d fields above: we only show it in the save file if it's non-zero
             if (this.sectionPressureDrop != 0)
-                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "sectionPressureDrop", this.sectionPressureDrop.ToString());
+                TPDocumentWriter.AddAttributeToElement(doc, baseElement, "sectionPressureDrop", this.sectionPressureDrop.ToString(CultureInfo.InvariantCulture));
 
             // if this object has a length, write out the re-size error flag
             if (this.hasResizeError)
@@ -900,9 +901,8 @@ namespace PrisaBex
         /// <returns>always true</returns>
         public virtual bool copyInXMLData(XmlElement elem)
         {
-            // Numbers are written with ToString() and read with Parse, both under the current
-            // culture. A file written where the decimal separator differs will not parse back the
-            // same way.
+            // Fractional numbers are written and read in the invariant culture, so a file opens the
+            // same wherever it was saved.
             XmlAttribute attr;
 
             // NOTE: Type verify is up in the manager method!
@@ -957,35 +957,35 @@ namespace PrisaBex
             attr = elem.Attributes["scale"];
             // Pairs with the writer, which leaves scale out when it equals DEFAULT_SCALE_VALUE.
             if (attr != null)
-                scale = float.Parse(attr.Value);
+                scale = float.Parse(attr.Value, CultureInfo.InvariantCulture);
             else
                 scale = DEFAULT_SCALE_VALUE;
 
             // calcedLength
             attr = elem.Attributes["calcedLength"];
             if (attr != null)
-                workingLength = float.Parse(attr.Value);
+                workingLength = float.Parse(attr.Value, CultureInfo.InvariantCulture);
             else
                 workingLength = 0f;
 
             // calcedLoad
             attr = elem.Attributes["calcedLoad"];
             if (attr != null)
-                workingLoad = float.Parse(attr.Value);
+                workingLoad = float.Parse(attr.Value, CultureInfo.InvariantCulture);
             else
                 workingLoad = 0f;
 
             // calcedMaxSingleLoad
             attr = elem.Attributes["calcedMaxSingleLoad"];
             if (attr != null)
-                workingMaxSingleLoad = float.Parse(attr.Value);
+                workingMaxSingleLoad = float.Parse(attr.Value, CultureInfo.InvariantCulture);
             else
                 workingMaxSingleLoad = 0f;
 
             // sectionPressureDrop
             attr = elem.Attributes["sectionPressureDrop"];
             if (attr != null)
-                sectionPressureDrop = float.Parse(attr.Value);
+                sectionPressureDrop = float.Parse(attr.Value, CultureInfo.InvariantCulture);
             else
                 sectionPressureDrop = 0f;
 

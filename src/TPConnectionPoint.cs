@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using NP3D;
 using System.Drawing;
@@ -251,7 +252,7 @@ namespace PrisaBex
 
             if (this.soplPressure != 0)
                 TPDocumentWriter.AddAttributeToElement(doc, cpElem,
-                    "soplPressure", this.soplPressure.ToString());
+                    "soplPressure", this.soplPressure.ToString(CultureInfo.InvariantCulture));
 
             baseElement.AppendChild(cpElem);
         }
@@ -336,7 +337,7 @@ namespace PrisaBex
             // A missing attribute reads as 0, matching the writer, which leaves out zero pressure.
             attr = elem.Attributes["soplPressure"];
             if (attr != null)
-                this.soplPressure = float.Parse(attr.Value);
+                this.soplPressure = float.Parse(attr.Value, CultureInfo.InvariantCulture);
             else
                 this.soplPressure = 0f;
 
@@ -440,7 +441,7 @@ namespace PrisaBex
         public void drawWithColor(Color color, Graphics g, Camera c)
         {
             Point p = c.point2DFromPoint3D(this.connection).asPoint;
-            TPConnectionPoint.ConnectionTypes sex = TPConnectionPoint.ConnectionTypes.CT_IO;
+            TPConnectionPoint.ConnectionTypes sex = this.sex;
             SolidBrush br = new SolidBrush(color);
 
             // A zero-size rectangle at the projected point, grown by 6 each way, gives a 12 by 12
@@ -459,6 +460,9 @@ namespace PrisaBex
                 Pen pen = new Pen(br);
                 pen.Width = 3;
                 g.DrawEllipse(pen, r);
+                pen.Dispose();
+                bg.Dispose();
+                br.Dispose();
                 return;
             }
 
@@ -488,6 +492,7 @@ namespace PrisaBex
                     g.FillPolygon(br, pists);
                     break;
             }
+            br.Dispose();
         }
 
         public bool hitTest(Point p, Camera c)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using System.Xml;
 using System.IO;
@@ -215,9 +216,9 @@ namespace PrisaBex
 			if (!TPDocumentWriter.Empty(this.designNumber))
 				TPDocumentWriter.AddAttributeToElement(doc, baseElement, "designNumber", this.designNumber);
 
-			// The date is always written, in the current culture's default format, which is the
-			// format TryParse expects on load.
-			string ddSt = designDate.ToString();
+			// The date is always written in the invariant culture's format, which is the format
+			// TryParse expects on load, wherever the file is opened.
+			string ddSt = designDate.ToString(CultureInfo.InvariantCulture);
 
 			TPDocumentWriter.AddAttributeToElement(doc, baseElement, "designDate", ddSt);
 
@@ -287,7 +288,7 @@ namespace PrisaBex
 
 				// A date that does not parse keeps the previous value, while a missing date
 				// becomes the current time.
-				if (DateTime.TryParse(att.Value, out dt))
+				if (DateTime.TryParse(att.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out dt))
 					this.designDate = dt;
 			}
 			else

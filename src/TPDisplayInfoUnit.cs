@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 namespace PrisaBex
@@ -227,7 +228,7 @@ namespace PrisaBex
 			TPDocumentWriter.AddAttributeToElement(doc, baseElement, "type", objectTypeAsString);
 			TPDocumentWriter.AddAttributeToElement(doc, baseElement, "tidbits", tidBitList());
 
-			TPDocumentWriter.AddAttributeToElement(doc, baseElement, "fontSize", labelFontSize.ToString());
+			TPDocumentWriter.AddAttributeToElement(doc, baseElement, "fontSize", labelFontSize.ToString(CultureInfo.InvariantCulture));
 			TPDocumentWriter.AddAttributeToElement(doc, baseElement, "objectScale", objectScaleX100.ToString());
 		}
 
@@ -294,7 +295,7 @@ namespace PrisaBex
 			// A missing attribute keeps the constructor default of 12. Text that does not parse
 			// throws FormatException.
 			if (a != null)
-				labelFontSize = float.Parse(a.Value);
+				labelFontSize = float.Parse(a.Value, CultureInfo.InvariantCulture);
 
 			a = elem.Attributes["objectScale"];
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Xml;
 using NP3D;
 
@@ -31,7 +32,7 @@ namespace PrisaBex
         {
             XmlElement fontElem = doc.CreateElement(childName);
             AddAttributeToElement(doc, fontElem, "family", family);
-            AddAttributeToElement(doc, fontElem, "size", size.ToString());
+            AddAttributeToElement(doc, fontElem, "size", size.ToString(CultureInfo.InvariantCulture));
             AddAttributeToElement(doc, fontElem, "style", style.ToString());
             parent.AppendChild(fontElem);
         }
@@ -44,7 +45,7 @@ namespace PrisaBex
             family = fontElem.GetAttribute("family");
             size = 0;
             style = FontStyle.Regular;
-            return !Empty(family) && float.TryParse(fontElem.GetAttribute("size"), out size) &&
+            return !Empty(family) && float.TryParse(fontElem.GetAttribute("size"), NumberStyles.Float, CultureInfo.InvariantCulture, out size) &&
                 Enum.TryParse(fontElem.GetAttribute("style"), out style);
         }
 

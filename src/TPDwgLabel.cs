@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Xml;
 using NP3D;
@@ -183,8 +184,8 @@ namespace PrisaBex
         {
             base.copyIntoXmlElement(doc, baseElement);
             placePoint.createXmlElement(doc, baseElement, "placePt");
-            TPDocumentWriter.AddAttributeToElement(doc, baseElement, "width", width.ToString());
-            TPDocumentWriter.AddAttributeToElement(doc, baseElement, "height", height.ToString());
+            TPDocumentWriter.AddAttributeToElement(doc, baseElement, "width", width.ToString(CultureInfo.InvariantCulture));
+            TPDocumentWriter.AddAttributeToElement(doc, baseElement, "height", height.ToString(CultureInfo.InvariantCulture));
             TPDocumentWriter.AddAttributeToElement(doc, baseElement, "scalesWithWidth", fontScalesWithWidth ? "y" : "n");
             TPDocumentWriter.AddAttributeToElement(doc, baseElement, "text", labelText);
             string align = "near";
@@ -202,8 +203,8 @@ namespace PrisaBex
                 return false;
             placePoint = new Point3D(0, 0, 0);
             placePoint.copyInXMLData((XmlElement)elem.SelectSingleNode("placePt"));
-            width = float.Parse(elem.GetAttribute("width"));
-            height = float.Parse(elem.GetAttribute("height"));
+            width = float.Parse(elem.GetAttribute("width"), CultureInfo.InvariantCulture);
+            height = float.Parse(elem.GetAttribute("height"), CultureInfo.InvariantCulture);
             fontScalesWithWidth = elem.GetAttribute("scalesWithWidth") == "y";
             labelText = elem.GetAttribute("text");
             switch (elem.GetAttribute("alignment"))

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Xml;
 
 namespace PrisaBex
@@ -67,11 +68,11 @@ namespace PrisaBex
         public void copyIntoXmlElement(XmlDocument doc, XmlElement elem)
         {
             TPDocumentWriter.AddAttributeToElement(doc, elem, "gas", sourceKind == GasSource.GS_NaturalGas ? "naturalGas" : "propane");
-            TPDocumentWriter.AddAttributeToElement(doc, elem, "supplyPressureLo", supplyPressureLo.ToString());
-            TPDocumentWriter.AddAttributeToElement(doc, elem, "supplyPressureHi", supplyPressureHi.ToString());
-            TPDocumentWriter.AddAttributeToElement(doc, elem, "maxPressureDrop", maxPressureDrop.ToString());
-            TPDocumentWriter.AddAttributeToElement(doc, elem, "regulatorOutput", defaultRegulatorOutput.ToString());
-            TPDocumentWriter.AddAttributeToElement(doc, elem, "regulatorPressureDrop", defaultRegulatorPressureDrop.ToString());
+            TPDocumentWriter.AddAttributeToElement(doc, elem, "supplyPressureLo", supplyPressureLo.ToString(CultureInfo.InvariantCulture));
+            TPDocumentWriter.AddAttributeToElement(doc, elem, "supplyPressureHi", supplyPressureHi.ToString(CultureInfo.InvariantCulture));
+            TPDocumentWriter.AddAttributeToElement(doc, elem, "maxPressureDrop", maxPressureDrop.ToString(CultureInfo.InvariantCulture));
+            TPDocumentWriter.AddAttributeToElement(doc, elem, "regulatorOutput", defaultRegulatorOutput.ToString(CultureInfo.InvariantCulture));
+            TPDocumentWriter.AddAttributeToElement(doc, elem, "regulatorPressureDrop", defaultRegulatorPressureDrop.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -81,11 +82,11 @@ namespace PrisaBex
         {
             if (elem.HasAttribute("gas"))
                 sourceKind = elem.GetAttribute("gas") == "propane" ? GasSource.GS_Propane : GasSource.GS_NaturalGas;
-            if (elem.HasAttribute("supplyPressureLo")) supplyPressureLo = float.Parse(elem.GetAttribute("supplyPressureLo"));
-            if (elem.HasAttribute("supplyPressureHi")) supplyPressureHi = float.Parse(elem.GetAttribute("supplyPressureHi"));
-            if (elem.HasAttribute("maxPressureDrop")) maxPressureDrop = float.Parse(elem.GetAttribute("maxPressureDrop"));
-            if (elem.HasAttribute("regulatorOutput")) defaultRegulatorOutput = float.Parse(elem.GetAttribute("regulatorOutput"));
-            if (elem.HasAttribute("regulatorPressureDrop")) defaultRegulatorPressureDrop = float.Parse(elem.GetAttribute("regulatorPressureDrop"));
+            if (elem.HasAttribute("supplyPressureLo")) supplyPressureLo = float.Parse(elem.GetAttribute("supplyPressureLo"), CultureInfo.InvariantCulture);
+            if (elem.HasAttribute("supplyPressureHi")) supplyPressureHi = float.Parse(elem.GetAttribute("supplyPressureHi"), CultureInfo.InvariantCulture);
+            if (elem.HasAttribute("maxPressureDrop")) maxPressureDrop = float.Parse(elem.GetAttribute("maxPressureDrop"), CultureInfo.InvariantCulture);
+            if (elem.HasAttribute("regulatorOutput")) defaultRegulatorOutput = float.Parse(elem.GetAttribute("regulatorOutput"), CultureInfo.InvariantCulture);
+            if (elem.HasAttribute("regulatorPressureDrop")) defaultRegulatorPressureDrop = float.Parse(elem.GetAttribute("regulatorPressureDrop"), CultureInfo.InvariantCulture);
             return true;
         }
     }

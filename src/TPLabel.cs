@@ -247,6 +247,9 @@ namespace PrisaBex
             string labelContent = "";
             bool prependDiamSlash = false;
 
+            // A label type with no display defaults shows no text.
+            if( labelDefaults == null ) return labelContent;
+
             // Lines appear in the order of labelDefaults.tidbits. Each added piece ends in "\r\n",
             // which the join below and the final trim depend on.
             foreach( TPDisplayInfoUnit.TPDisplayTidbit tdt in labelDefaults.tidbits ) {
@@ -393,20 +396,21 @@ namespace PrisaBex
                 labelDefaults.labelFontSize : fontSize;
             
             //do paint text
-            Brush labelBrush = new SolidBrush( Color.Black );
+            Color labelColor = Color.Black;
             // Printing always uses black. On screen, the selection highlight takes precedence over
             // the resize-error colour.
             if( owner.labelSelected && !printing )
-                labelBrush = new SolidBrush( owner.doc.highLightColor );
+                labelColor = owner.doc.highLightColor;
             else if( owner.hasResizeError && !printing )
-                labelBrush = new SolidBrush( owner.doc.errorColor );
+                labelColor = owner.doc.errorColor;
 
             printFontSize *= TPDrawingSurface.fontScaling;
             // The drawn size is the chosen size times fontScaling, times displayScaling at the
             // offset, times 15. For example, 12 with fontScaling 1 and displayScaling 0.1 draws at
             // 12 × 0.1 × 15 = 18. calcOutlineAtCamera uses the same product.
-            g.DrawString( composeText( labelDefaults ), new Font( this.fontFamilyName, printFontSize * c.displayScaling( offsetFromOwner ) * 15.0f, this.fontStyle ), 
-                labelBrush, drawLocation( c ) );
+            using( Brush labelBrush = new SolidBrush( labelColor ) )
+            using( Font labelFont = new Font( this.fontFamilyName, printFontSize * c.displayScaling( offsetFromOwner ) * 15.0f, this.fontStyle ) )
+                g.DrawString( composeText( labelDefaults ), labelFont, labelBrush, drawLocation( c ) );
         }
 
         /// <summary>
@@ -420,6 +424,7 @@ namespace PrisaBex
             Pen hlPen = new Pen( owner.doc.highLightColor );
             hlPen.Width = 2.0f;
             g.DrawRectangle( hlPen, outline );
+            hlPen.Dispose();
         }
         
         /// <summary>
@@ -449,8 +454,9 @@ namespace PrisaBex
             //use h,&w->outline...
             printFontSize *= TPDrawingSurface.fontScaling; 
 
-			Size cstrRet = TextRenderer.MeasureText( composeText( defaultFont ), 
-                new Font( this.fontFamilyName, printFontSize * c.displayScaling( offsetFromOwner ) * 15.0f, this.fontStyle ) );
+			Font measureFont = new Font( this.fontFamilyName, printFontSize * c.displayScaling( offsetFromOwner ) * 15.0f, this.fontStyle );
+			Size cstrRet = TextRenderer.MeasureText( composeText( defaultFont ), measureFont );
+			measureFont.Dispose();
 			// The outline's top-left is the projected draw location and its size is the measured
 			// text. onObject, intersect and drawIfSelected all rely on this cached rectangle.
 			outline = new Rectangle( projectMe, cstrRet );

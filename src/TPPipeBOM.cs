@@ -53,9 +53,16 @@ public override Boolean ExportCSV(string filePath)
     composeGrid(null, null, TPDisplayInfoUnit.TPDisplayTidbit.TPDT_BOM1Col, objs, subtotalList, stdBoxHeight, firstLocation);
 
 
-    System.IO.File.WriteAllText(filePath, CSVContents.ToString());
-    // Resetting CSVContents to null returns composeGrid to drawing mode for later drawMe calls.
-    CSVContents = null;
+    try
+    {
+        System.IO.File.WriteAllText(filePath, CSVContents.ToString());
+    }
+    finally
+    {
+        // Resetting CSVContents to null, even when the write fails, returns composeGrid to drawing
+        // mode for later drawMe calls.
+        CSVContents = null;
+    }
     return true;
 }
 
@@ -257,7 +264,7 @@ protected int composeGrid(Graphics g, NP3D.Camera c,
                                 FmtCenter.Alignment = StringAlignment.Far;
                                 toks = subTot_thickTotal.Split(delims);
                                 foreach (EvteDexSizeObject sizeObj in TracAvailableObjectLists.availableTracObjects.standardPipeSizes)
-                                    if (sizeObj.diameter == (float.Parse(toks[0])) / 1000.0f)//parser uses float, we get integer ftcent, so we can't make one
+                                    if ((int)(sizeObj.diameter * 1000) == int.Parse(toks[0]))//the key holds truncated thousandths, so the standard size is truncated the same way
                                         cellContent = sizeObj.label;
                                 break;
                             case RowType.RT_PipeDetail:

@@ -334,8 +334,9 @@ namespace PrisaBex
 					// adjust for first & last
 					if (first)
 						firstHFC = scaledWidth;
-					// adjust this to the right point 
-					pt.x -= scaledWidth / 2;
+					// adjust this to the right point; drawMe centres every part on the first
+					// part's width, so the connectors do too
+					pt.x -= firstHFC / 2;
 					pt.x += connPoint.x * part.scale * 10 * scale;
 					pt.y += connPoint.y * part.scale * 10 * scale;
 					pt.z += connPoint.z * part.scale * 10 * scale;
@@ -457,9 +458,10 @@ namespace PrisaBex
 				}
 				g.Transform = t;
 				g.DrawImage (img, 0, 0, size.Width, size.Height);
+				t.Dispose ();
 				// Reset to identity after each part so the next part, the connection points and
 				// the label start untransformed.
-				g.Transform = new Matrix ();
+				g.ResetTransform ();
 				if ((reorientation & TracOrientations.TO_Rot90) != 0)
 					leftCtrLine.y -= (thisPart.imageRect.endPt.x -
 						thisPart.imageRect.startPt.x - 2) * thisPart.scale * 10 * scale;
@@ -494,6 +496,7 @@ namespace PrisaBex
 			p.Width = 2.0F;
 			// outline comes from calcOutlineAtCamera and is stale until that has run.
 			g.DrawRectangle (p, outline);
+			p.Dispose ();
 		}
 
 		//

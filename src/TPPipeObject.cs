@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Xml;
 using NP3D;
 
@@ -362,11 +363,11 @@ namespace PrisaBex
             base.copyIntoXmlElement(doc, baseElement);
             TPDocumentWriter.AddAttributeToElement(doc, baseElement, "pipeIdentifier", pipeIdentifier);
             TPDocumentWriter.AddAttributeToElement(doc, baseElement, "inventoryID", inventoryID);
-            TPDocumentWriter.AddAttributeToElement(doc, baseElement, "length", length.ToString());
-            TPDocumentWriter.AddAttributeToElement(doc, baseElement, "diameter", diameter.ToString());
+            TPDocumentWriter.AddAttributeToElement(doc, baseElement, "length", length.ToString(CultureInfo.InvariantCulture));
+            TPDocumentWriter.AddAttributeToElement(doc, baseElement, "diameter", diameter.ToString(CultureInfo.InvariantCulture));
             TPDocumentWriter.AddAttributeToElement(doc, baseElement, "flowAdjustable", flowAdjustable ? "y" : "n");
             TPDocumentWriter.AddAttributeToElement(doc, baseElement, "adjusted", adjusted ? "y" : "n");
-            TPDocumentWriter.AddAttributeToElement(doc, baseElement, "adjustedDiameter", adjustedDiameter.ToString());
+            TPDocumentWriter.AddAttributeToElement(doc, baseElement, "adjustedDiameter", adjustedDiameter.ToString(CultureInfo.InvariantCulture));
             TPDocumentWriter.AddAttributeToElement(doc, baseElement, "sizingTableUsed", sizingTableUsed);
             TPDocumentWriter.AddAttributeToElement(doc, baseElement, "drawingType", pipeDrawingType.ToString());
         }
@@ -380,11 +381,11 @@ namespace PrisaBex
             pipeIdentifier = elem.GetAttribute("pipeIdentifier");
             if (elem.HasAttribute("inventoryID"))
                 inventoryID = elem.GetAttribute("inventoryID");
-            length = float.Parse(elem.GetAttribute("length"));
-            diameter = float.Parse(elem.GetAttribute("diameter"));
+            length = float.Parse(elem.GetAttribute("length"), CultureInfo.InvariantCulture);
+            diameter = float.Parse(elem.GetAttribute("diameter"), CultureInfo.InvariantCulture);
             flowAdjustable = elem.GetAttribute("flowAdjustable") == "y";
             adjusted = elem.GetAttribute("adjusted") == "y";
-            adjustedDiameter = float.Parse(elem.GetAttribute("adjustedDiameter"));
+            adjustedDiameter = float.Parse(elem.GetAttribute("adjustedDiameter"), CultureInfo.InvariantCulture);
             if (elem.HasAttribute("sizingTableUsed"))
                 sizingTableUsed = elem.GetAttribute("sizingTableUsed");
             pipeDrawingType = (PipeDrawingTypes)Enum.Parse(typeof(PipeDrawingTypes), elem.GetAttribute("drawingType"));

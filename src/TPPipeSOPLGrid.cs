@@ -34,10 +34,16 @@ namespace PrisaBex
 			// Graphics and camera are null here. composeGrid only uses them when CSVContents is
 			// null.
 			composeGrid(null, null, inventoriedObjects, gridHeight, imageRect);
-			System.IO.File.WriteAllText(filePath, CSVContents.ToString());
-			// A non-null CSVContents switches composeGrid into export mode. It must be null again
-			// before the next drawMe.
-			CSVContents = null;
+			try
+			{
+				System.IO.File.WriteAllText(filePath, CSVContents.ToString());
+			}
+			finally
+			{
+				// A non-null CSVContents switches composeGrid into export mode. It must be null again
+				// before the next drawMe, even when the write fails.
+				CSVContents = null;
+			}
 			return true;
 		}
 		public override void drawMe(System.Drawing.Graphics g, NP3D.Camera c, bool showConnectionPoints, bool printing)

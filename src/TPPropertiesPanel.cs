@@ -34,6 +34,8 @@ namespace PrisaBex
 			aTimer = new System.Timers.Timer();
 			aTimer.Elapsed += new ElapsedEventHandler(OnTimedEvent);
 			aTimer.Interval = 100;
+			// One tick only, so a tick that fails on a closed panel does not repeat.
+			aTimer.AutoReset = false;
 			aTimer.Enabled = true;
 		}
 		

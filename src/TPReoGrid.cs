@@ -188,7 +188,10 @@ namespace PrisaBex
 				textBounds.Height += 1;
 			}
 
-			g.DrawString(text, cellFont, cellPen.Brush, textBounds, sf);
+			// Each read of Pen.Brush makes a new brush, so this one is kept to be disposed.
+			Brush textBrush = cellPen.Brush;
+			g.DrawString(text, cellFont, textBrush, textBounds, sf);
+			textBrush.Dispose();
 
 			// The text is already drawn in the pen's first colour. Only the border turns grey, and
 			// title cells keep a black one.
@@ -196,6 +199,9 @@ namespace PrisaBex
 				cellPen.Color = Color.FromArgb(255, 127, 127, 127);
 
 			g.DrawRectangle(cellPen, cellRect);
+			cellFont.Dispose();
+			cellPen.Dispose();
+			cellBrush.Dispose();
 		}
 
 		public static string FormatCSV(string input)
@@ -254,6 +260,7 @@ namespace PrisaBex
 			p.Width = 2.0f;
 
 			g.DrawRectangle(p, this.outline);
+			p.Dispose();
 
 			this.drawResizeHandles(g, c);
 		}
@@ -295,6 +302,7 @@ namespace PrisaBex
 				displayRect.Inflate(4, 4);
 
 				g.FillRectangle(b, displayRect);
+				b.Dispose();
 			}
 		}
 

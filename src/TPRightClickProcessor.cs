@@ -691,7 +691,7 @@ namespace PrisaBex
 
 				labelDialog.setDialogFromCharacteristics();
 
-				Point labelLoc = owner.worldCamera.point2DFromPoint3D(labelDialog.workingLabel.placePoint).asPoint;
+				Point labelLoc = owner.PointToScreen(owner.worldCamera.point2DFromPoint3D(labelDialog.workingLabel.placePoint).asPoint);
 				labelLoc.Offset(-50, -50);
 				// Keeps the dialog's top edge at least 5 pixels down.
 				if (labelLoc.Y < 5)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace NP3D
@@ -47,9 +48,9 @@ namespace NP3D
         /// </summary>
         public void attributesXmlElement(XmlDocument doc, XmlElement elem)
         {
-            elem.SetAttribute("x", x.ToString());
-            elem.SetAttribute("y", y.ToString());
-            elem.SetAttribute("z", z.ToString());
+            elem.SetAttribute("x", x.ToString(CultureInfo.InvariantCulture));
+            elem.SetAttribute("y", y.ToString(CultureInfo.InvariantCulture));
+            elem.SetAttribute("z", z.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -67,9 +68,9 @@ namespace NP3D
         /// </summary>
         public bool copyInXMLData(XmlElement elem)
         {
-            if (elem.HasAttribute("x")) x = float.Parse(elem.GetAttribute("x"));
-            if (elem.HasAttribute("y")) y = float.Parse(elem.GetAttribute("y"));
-            if (elem.HasAttribute("z")) z = float.Parse(elem.GetAttribute("z"));
+            if (elem.HasAttribute("x")) x = float.Parse(elem.GetAttribute("x"), CultureInfo.InvariantCulture);
+            if (elem.HasAttribute("y")) y = float.Parse(elem.GetAttribute("y"), CultureInfo.InvariantCulture);
+            if (elem.HasAttribute("z")) z = float.Parse(elem.GetAttribute("z"), CultureInfo.InvariantCulture);
             return true;
         }
     }

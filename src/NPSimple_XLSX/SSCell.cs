@@ -50,11 +50,12 @@ namespace PrisaBex.NPSimple_XLSX
 			if (attr != null) {
 				if (attr.Value == "s") cellType = SSCellTypes.SSC_IndirectString;
 				else if (attr.Value == "str") cellType = SSCellTypes.SSC_LiteralString;
+				else if (attr.Value == "n" || attr.Value == "b") cellType = SSCellTypes.SSC_Number;
 				else cellType = SSCellTypes.SSC_Nothing;
 			} else cellType = SSCellTypes.SSC_Number;
 
-			// A cell element with no children has no value. Children without a "v" leave rawValue
-			// unset.
+			// A cell element with no children has no value, and neither has one whose children hold
+			// no "v", such as a formula without a cached result.
 			if (elem.ChildNodes.Count > 0) {
 				foreach (XmlNode node in elem.ChildNodes) {
 					if (node.Name == "v") {
@@ -63,6 +64,7 @@ namespace PrisaBex.NPSimple_XLSX
 					}
 				}
 			} else cellType = SSCellTypes.SSC_Nothing;
+			if (rawValue == null) cellType = SSCellTypes.SSC_Nothing;
 
 			return true;
 		}
@@ -94,7 +96,7 @@ namespace PrisaBex.NPSimple_XLSX
 					case SSCellTypes.SSC_LiteralString:
 						return 0.0;
 					case SSCellTypes.SSC_Number:
-						return double.Parse(rawValue);
+						return double.Parse(rawValue, System.Globalization.CultureInfo.InvariantCulture);
 					default:
 						return 0.0;
 				}

@@ -1,7 +1,10 @@
 using System;
+using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using NP3D;
 using Xunit;
 
@@ -12,6 +15,21 @@ namespace PrisaBex.Tests
         static string tempFile(string extension)
         {
             return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
+        }
+
+        /// <summary>
+        /// The report as drawn at the drawing's camera, as PNG bytes.
+        /// </summary>
+        static byte[] picture(TPBaseObject report, DrawingBuilder b)
+        {
+            using (Bitmap bitmap = new Bitmap(1200, 900))
+            using (MemoryStream png = new MemoryStream())
+            {
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    report.drawMe(g, b.surface.worldCamera, false, false);
+                bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                return png.ToArray();
+            }
         }
 
         [Fact]
@@ -29,12 +47,25 @@ namespace PrisaBex.Tests
             b.Report(new TPEngTitleBlock(b.doc, new Point3D(8000, 5000, 0)));
             b.doc.designAttributions.designTitle = "Smith House";
             b.doc.docOptions.defaultRegulatorOutput = 8f;
+            b.doc.designAttributions.designDate = new DateTime(2026, 3, 4, 10, 20, 30);
+            b.doc.displayDefaults.unitsByType[TPBaseObject.EvteDexTypes.TPT_Pipe].labelFontSize = 10.5f;
             Assert.Empty(b.form.runSizing());
 
+            // saved where the decimal separator is a comma, opened where it is a point
             string path = tempFile(".prisaBex");
-            b.form.saveFile(path);
             DrawingBuilder reopened = new DrawingBuilder();
-            reopened.form.openFile(path);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                b.form.saveFile(path);
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+                reopened.form.openFile(path);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
             PrisaBexDocument doc = reopened.form.ourHappyControl.doc;
 
             Assert.Equal(b.doc.tracObjects.Select(o => o.GetType()), doc.tracObjects.Select(o => o.GetType()));
@@ -42,6 +73,7 @@ namespace PrisaBex.Tests
             for (int i = 0; i < doc.tracObjects.Count; i++)
             {
                 TPBaseObject before = b.doc.tracObjects[i], after = doc.tracObjects[i];
+                Assert.Equal(before.sectionPressureDrop, after.sectionPressureDrop, 4);
                 for (int j = 0; j < after.connectionPoints.Count; j++)
                 {
                     TPConnectionPoint was = before.connectionPoints[j].linkedTo, now = after.connectionPoints[j].linkedTo;
@@ -64,6 +96,8 @@ namespace PrisaBex.Tests
             Assert.True(pipe.objectLabel.visible);
             Assert.Equal("Kitchen", doc.tracObjects.OfType<TPDwgLabel>().Single().labelText);
             Assert.Equal("Smith House", doc.designAttributions.designTitle);
+            Assert.Equal(new DateTime(2026, 3, 4, 10, 20, 30), doc.designAttributions.designDate);
+            Assert.Equal(10.5f, doc.displayDefaults.unitsByType[TPBaseObject.EvteDexTypes.TPT_Pipe].labelFontSize);
             Assert.Equal(8f, doc.docOptions.defaultRegulatorOutput);
             Assert.Equal(PrisaBexDocument.SOPLDisclaimerResult.SOPL_Approved, doc.sizingOptions.soplOptions);
             // serials go on above the highest one read
@@ -108,6 +142,11 @@ namespace PrisaBex.Tests
             Assert.Equal(",\"3/4\"\"\",STEEL,50',,,", lines[7]);
             Assert.Equal("Sum,,,60',140,,", lines[8]);
             File.Delete(path);
+
+            // a failed export leaves the report drawing its cells
+            byte[] drawn = picture(bom, b);
+            Assert.ThrowsAny<IOException>(() => bom.ExportCSV(Path.Combine(tempFile(""), "bom.csv")));
+            Assert.Equal(drawn, picture(bom, b));
         }
 
         [Fact]
@@ -134,6 +173,10 @@ namespace PrisaBex.Tests
             string[] second = lines[3].Split(',');
             Assert.Equal(first[8], second[7]);
             File.Delete(path);
+
+            byte[] drawn = picture(sopl, b);
+            Assert.ThrowsAny<IOException>(() => sopl.ExportCSV(Path.Combine(tempFile(""), "sopl.csv")));
+            Assert.Equal(drawn, picture(sopl, b));
         }
 
         [Fact]
@@ -165,6 +208,16 @@ namespace PrisaBex.Tests
             Assert.Equal("P2\r\nBlack Iron Pipe\r\nCalculated, 30 ft", compose.Invoke(toFurnace.objectLabel, new object[] { pipeUnit }));
             pipeUnit.populateTidbitsFrom("length,pipeMAbbrev");
             Assert.Equal("30 ft\r\nSTEEL", compose.Invoke(toFurnace.objectLabel, new object[] { pipeUnit }));
+
+            // display defaults with no pipe entry, as in a file that lacks it: the label is blank
+            b.doc.displayDefaults.unitsByType.Remove(TPBaseObject.EvteDexTypes.TPT_Pipe);
+            using (Bitmap picture = new Bitmap(800, 600))
+            using (Graphics g = Graphics.FromImage(picture))
+            {
+                toFurnace.objectLabel.calcOutlineAtCamera(b.surface.worldCamera);
+                toFurnace.drawMe(g, b.surface.worldCamera, false, false);
+            }
+            Assert.Equal(0, toFurnace.objectLabel.outline.Width);
         }
     }
 }

@@ -210,6 +210,14 @@ namespace PrisaBex.Tests
             Assert.Equal("Kitchen", label.labelText);
             Assert.False(label.fontScalesWithWidth);
             Assert.Equal(1000f, label.width, 1);
+
+            // a wide, flat drag sizes the label as dragged
+            menu("Draw", "Label");
+            Ui.Answer<TPDiaLabelCompleted>(d => Ui.Find<Button>(d, "okButton").PerformClick());
+            Ui.Drag(surface, 200, 400, 400, 403);
+            label = surface.doc.tracObjects.OfType<TPDwgLabel>().Last();
+            Assert.Equal(2000f, label.width, 1);
+            Assert.False(label.fontScalesWithWidth);
         }
 
         [Fact]

@@ -59,6 +59,32 @@ namespace PrisaBex.Tests
             Assert.Equal("NG iron 0.5 in. W.C. drop", downstream.sizingTableUsed);
             Assert.Same(regulator, downstream.pressureSource);
             Assert.Equal(7f, downstream.findSexedConnection(TPConnectionPoint.ConnectionTypes.CT_Consumer).soplPressure);
+
+            // two regulators in series, the upstream one placed first: the load reaches the supply
+            b = new DrawingBuilder().TwoPsi();
+            meter = b.Appliance("Gas Meter", 0, 0);
+            TPApplianceObject first = b.Appliance("Line Regulator", 3000, 0);
+            TPApplianceObject second = b.Appliance("Line Regulator", 6000, 0);
+            furnace = b.Appliance("Gas Furnace", 9000, 0);
+            upstream = b.Pipe(meter.connectionPoints[0], first.connectionPoints[0], 40);
+            TPPipeObject between = b.Pipe(first.connectionPoints[1], second.connectionPoints[0], 20);
+            b.Pipe(second.connectionPoints[1], furnace.connectionPoints[0], 20);
+            Assert.Empty(b.form.runSizing());
+            Assert.Equal(new float[] { 100, 100, 100 }, new float[] { upstream.workingLoad, first.workingLoad, between.workingLoad });
+
+            // a user-set regulator feeds its own outlet pressure downstream
+            b = new DrawingBuilder().TwoPsi();
+            meter = b.Appliance("Gas Meter", 0, 0);
+            regulator = b.Appliance("User Set Regulator", 3000, 0);
+            furnace = b.Appliance("Gas Furnace", 6000, 0);
+            b.Pipe(meter.connectionPoints[0], regulator.connectionPoints[0], 40);
+            downstream = b.Pipe(regulator.connectionPoints[1], furnace.connectionPoints[0], 20);
+            regulator.regulatorOutletPressure = 11f;
+            regulator.regulatorPressureDrop = 3f;
+            Assert.Empty(b.form.runSizing());
+            Assert.Equal("NG iron 3 in. W.C. drop", downstream.sizingTableUsed);
+            Assert.Equal(11f, downstream.findSexedConnection(TPConnectionPoint.ConnectionTypes.CT_Consumer).soplPressure);
+            Assert.Equal(8f, regulator.workingMinPressure);
         }
 
         [Fact]
@@ -91,6 +117,20 @@ namespace PrisaBex.Tests
             b.Pipe(tee.connectionPoints[2], regulator.connectionPoints[1], 10);
             Assert.Equal(TPBLMPipeSizeCalculator.PipeSizingErrors.PSE_misConnectedRegulator, firstError(b));
             Assert.DoesNotContain(b.doc.tracObjects.OfType<TPPipeObject>(), p => p.adjusted);
+
+            // a loop behind a regulator joined outlet first: the search for its inlet ends
+            b = new DrawingBuilder().TwoPsi();
+            meter = b.Appliance("Gas Meter", 0, 0);
+            regulator = b.Appliance("Line Regulator", 3000, 0);
+            tee1 = b.Fitting("tee", 6000, 0);
+            tee2 = b.Fitting("tee", 9000, 0);
+            furnace = b.Appliance("Gas Furnace", 12000, 0);
+            b.Pipe(meter.connectionPoints[0], regulator.connectionPoints[1], 10);
+            b.Pipe(regulator.connectionPoints[0], tee1.connectionPoints[0], 10);
+            b.Pipe(tee1.connectionPoints[1], tee2.connectionPoints[0], 10);
+            b.Pipe(tee1.connectionPoints[2], tee2.connectionPoints[2], 10);
+            b.Pipe(tee2.connectionPoints[1], furnace.connectionPoints[0], 10);
+            Assert.Equal(TPBLMPipeSizeCalculator.PipeSizingErrors.PSE_loopingConnectionDetected, firstError(b));
         }
 
         [Fact]
