@@ -233,13 +233,13 @@ namespace PrisaBex
     /// Puts an edited copy of a text label in the drawing in place of the original; undo puts
     /// the original back.
     /// </summary>
-    class DwgLabelUdateAction : AbstractAction
+    class DwgLabelUpdateAction : AbstractAction
     {
         MainForm myForm;
         TPDwgLabel original;
         TPDwgLabel edited;
 
-        public DwgLabelUdateAction(MainForm form, TPDwgLabel original, TPDwgLabel edited)
+        public DwgLabelUpdateAction(MainForm form, TPDwgLabel original, TPDwgLabel edited)
         {
             myForm = form;
             this.original = original;

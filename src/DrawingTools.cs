@@ -414,7 +414,7 @@ namespace PrisaBex
         {
             if (!trackingCreated)
             {
-                trackingRectangle = new Rectangle(new Point(0, 0), TPPipeSOPLGrid.calculateSPOLSize(owner.doc));
+                trackingRectangle = new Rectangle(new Point(0, 0), TPPipeSOPLGrid.calculateSOPLSize(owner.doc));
                 trackingCreated = true;
             }
         }

@@ -348,17 +348,17 @@ namespace PrisaBex
         /// Returns the link read from the file. A serial of 0 means no link was read, and the
         /// method then returns false. Loading never sets linkedTo itself.
         /// </summary>
-        public bool getLinks(out ulong relinkSerial, out int rellinkOffset)
+        public bool getLinks(out ulong relinkSerial, out int relinkOffset)
         {
             relinkSerial = this.linkSerial;
-            rellinkOffset = this.linkOffset;
+            relinkOffset = this.linkOffset;
             if (this.linkSerial == 0)
                 return false;
             else
                 return true;
         }
 
-        public string whatAmIConectedTo()
+        public string whatAmIConnectedTo()
         {
             if (this.linkedTo == null)
                 return "no connect";
@@ -404,29 +404,29 @@ namespace PrisaBex
 
         public void drawMe(Graphics g, Camera c)
         {
-            Color outterColor;
+            Color outerColor;
 
             // The selection colour wins over any error colour.
             if (this.owner.selected)
-                outterColor = this.owner.doc.highLightColor;
+                outerColor = this.owner.doc.highLightColor;
             else switch (this.owner.objectType)
                 {
                     case TPBaseObject.EvteDexTypes.TPT_Pipe:
                         // if the pipe being disconnected (in flux) then mark the pipe color
                         if ( ((TPPipeObject)this.owner).disconnectedPipe ||
                              (! owner.hasResizeError))
-                            outterColor = ((TPPipeObject)owner).pipeColor;
+                            outerColor = ((TPPipeObject)owner).pipeColor;
                         else
-                            outterColor = owner.doc.errorColor;
+                            outerColor = owner.doc.errorColor;
                         break;
                     default:
                         if (owner.hasResizeError)
-                            outterColor = owner.doc.errorColor;
+                            outerColor = owner.doc.errorColor;
                         else
-                            outterColor = Color.DarkSlateBlue;
+                            outerColor = Color.DarkSlateBlue;
                         break;
                 }
-            this.drawWithColor(outterColor, g, c);
+            this.drawWithColor(outerColor, g, c);
         }
 
         public void drawHighlighted(Graphics g, Camera c, bool alertColor)
@@ -473,23 +473,23 @@ namespace PrisaBex
                     break;
                 // The supplier triangle points right, and the consumer triangle points left.
                 case TPConnectionPoint.ConnectionTypes.CT_Supplier:
-                    Point[] pists = new Point[3];
+                    Point[] points = new Point[3];
 
-                    pists[0] = new Point(r.Left, r.Top);
-                    pists[1] = new Point(r.Left, r.Bottom);
-                    pists[2] = new Point(r.Right, (r.Top + r.Bottom) / 2);
+                    points[0] = new Point(r.Left, r.Top);
+                    points[1] = new Point(r.Left, r.Bottom);
+                    points[2] = new Point(r.Right, (r.Top + r.Bottom) / 2);
 
-                    g.FillPolygon(br, pists);
+                    g.FillPolygon(br, points);
                     break;
 
                 case TPConnectionPoint.ConnectionTypes.CT_Consumer:
-                    pists = new Point[3];
+                    points = new Point[3];
 
-                    pists[0] = new Point(r.Right, r.Top);
-                    pists[1] = new Point(r.Right, r.Bottom);
-                    pists[2] = new Point(r.Left, (r.Top + r.Bottom) / 2);
+                    points[0] = new Point(r.Right, r.Top);
+                    points[1] = new Point(r.Right, r.Bottom);
+                    points[2] = new Point(r.Left, (r.Top + r.Bottom) / 2);
 
-                    g.FillPolygon(br, pists);
+                    g.FillPolygon(br, points);
                     break;
             }
             br.Dispose();

@@ -20,7 +20,7 @@ namespace PrisaBex
 		string _designNumber;
 		DateTime _designDate;
 		string _jobNumber;
-		string _jobDescripton;
+		string _jobDescription;
 		string _drawingSize;
 		string _rev;
 
@@ -68,8 +68,8 @@ namespace PrisaBex
 
 		public string jobDescripton
 		{
-			get { return _jobDescripton; }
-			set { _jobDescripton = value; }
+			get { return _jobDescription; }
+			set { _jobDescription = value; }
 		}
 
 		public string drawingSize

@@ -203,7 +203,7 @@ protected int composeGrid(Graphics g, NP3D.Camera c,
         char[] delims = { '-' };
         string[] toks;
         int widthRemained = outline.Size.Width;
-        int dfltWidthl = calculateWidth();//we need a dfltWidth in DWGUNITS, which is why we query, OWNER userunits in landscape
+        int dfltWidth = calculateWidth();//we need a dfltWidth in DWGUNITS, which is why we query, OWNER userunits in landscape
         for (int subCol = 0; subCol < 7; subCol++)
         {
             if (rowType == RowType.RT_Title)
@@ -223,8 +223,8 @@ protected int composeGrid(Graphics g, NP3D.Camera c,
                         // width still left. So the last enabled column absorbs all rounding. With
                         // an outline of 800 and a default of 400, ID gets 800*56/400=112, which
                         // leaves 688 against 344 for the next column.
-                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_ID / dfltWidthl), lhSized);
-                        widthRemained -= locat.Size.Width; dfltWidthl -= WIDTH_ID;
+                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_ID / dfltWidth), lhSized);
+                        widthRemained -= locat.Size.Width; dfltWidth -= WIDTH_ID;
                         switch (rowType)
                         {
                             case RowType.RT_Title: FmtCenter.Alignment = StringAlignment.Near; cellContent = "\r\nID"; break;
@@ -255,8 +255,8 @@ protected int composeGrid(Graphics g, NP3D.Camera c,
                 case 1:
                     if (CSVContents != null || map.valuePresent(TPBaseObject.EvteDexTypes.TPT_BOM, TPDisplayInfoUnit.TPDisplayTidbit.TPDT_Diameter))
                     {
-                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_SIZE / dfltWidthl), lhSized);
-                        widthRemained -= locat.Size.Width; dfltWidthl -= WIDTH_SIZE;
+                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_SIZE / dfltWidth), lhSized);
+                        widthRemained -= locat.Size.Width; dfltWidth -= WIDTH_SIZE;
                         switch (rowType)
                         {
                             case RowType.RT_Title: cellContent = "\r\nSize"; break;
@@ -282,8 +282,8 @@ protected int composeGrid(Graphics g, NP3D.Camera c,
                 case 2:
                     if (CSVContents != null || map.valuePresent(TPBaseObject.EvteDexTypes.TPT_BOM, TPDisplayInfoUnit.TPDisplayTidbit.TPDT_PipeMaterialAbbrev))
                     {
-                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_TYPE / dfltWidthl), lhSized);
-                        widthRemained -= locat.Size.Width; dfltWidthl -= WIDTH_TYPE;
+                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_TYPE / dfltWidth), lhSized);
+                        widthRemained -= locat.Size.Width; dfltWidth -= WIDTH_TYPE;
 
                         switch (rowType)
                         {
@@ -301,8 +301,8 @@ protected int composeGrid(Graphics g, NP3D.Camera c,
                 case 3:
                     if (CSVContents != null || map.valuePresent(TPBaseObject.EvteDexTypes.TPT_BOM, TPDisplayInfoUnit.TPDisplayTidbit.TPDT_Length))
                     {
-                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_LENGTH / dfltWidthl), lhSized);
-                        widthRemained -= locat.Size.Width; dfltWidthl -= WIDTH_LENGTH;
+                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_LENGTH / dfltWidth), lhSized);
+                        widthRemained -= locat.Size.Width; dfltWidth -= WIDTH_LENGTH;
                         switch (rowType)
                         {
                             case RowType.RT_Title: cellContent = "\r\nLength"; break;
@@ -320,8 +320,8 @@ protected int composeGrid(Graphics g, NP3D.Camera c,
                 case 4:
                     if (CSVContents != null || map.valuePresent(TPBaseObject.EvteDexTypes.TPT_BOM, TPDisplayInfoUnit.TPDisplayTidbit.TPDT_MBTULoad))
                     {
-                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_LOAD / dfltWidthl), lhSized);
-                        widthRemained -= locat.Size.Width; dfltWidthl -= WIDTH_LOAD;
+                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_LOAD / dfltWidth), lhSized);
+                        widthRemained -= locat.Size.Width; dfltWidth -= WIDTH_LOAD;
                         switch (rowType)
                         {
                             case RowType.RT_Title: cellContent = "Load\r\n(MBTU)"; break;
@@ -334,15 +334,15 @@ protected int composeGrid(Graphics g, NP3D.Camera c,
                 case 5:
                     if (CSVContents != null || map.valuePresent(TPBaseObject.EvteDexTypes.TPT_BOM, TPDisplayInfoUnit.TPDisplayTidbit.TPDT_FromTo))
                     {
-                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_FROM / dfltWidthl), lhSized);
-                        widthRemained -= locat.Size.Width; dfltWidthl -= WIDTH_FROM;
+                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_FROM / dfltWidth), lhSized);
+                        widthRemained -= locat.Size.Width; dfltWidth -= WIDTH_FROM;
                         switch (rowType)
                         {
                             case RowType.RT_Title: cellContent = "\r\nFrom"; break;
                             // cpIn and cpOut are replaced by the first and second connection
                             // points for display. The pipe must have at least two connection
                             // points.
-                            case RowType.RT_PipeDetail: cpIn = p.connectionPoints[0]; cellContent = cpIn.whatAmIConectedTo(); break;
+                            case RowType.RT_PipeDetail: cpIn = p.connectionPoints[0]; cellContent = cpIn.whatAmIConnectedTo(); break;
                         }
                     }
                     break;
@@ -350,12 +350,12 @@ protected int composeGrid(Graphics g, NP3D.Camera c,
                 case 6:
                     if (CSVContents != null || map.valuePresent(TPBaseObject.EvteDexTypes.TPT_BOM, TPDisplayInfoUnit.TPDisplayTidbit.TPDT_FromTo))
                     {
-                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_TO / dfltWidthl), lhSized);
-                        widthRemained -= locat.Size.Width; dfltWidthl -= WIDTH_TO;
+                        locat.Size = new Size((int)(((float)widthRemained) * WIDTH_TO / dfltWidth), lhSized);
+                        widthRemained -= locat.Size.Width; dfltWidth -= WIDTH_TO;
                         switch (rowType)
                         {
                             case RowType.RT_Title: cellContent = "\r\nTo"; break;
-                            case RowType.RT_PipeDetail: cpOut = p.connectionPoints[1]; cellContent = cpOut.whatAmIConectedTo(); break;
+                            case RowType.RT_PipeDetail: cpOut = p.connectionPoints[1]; cellContent = cpOut.whatAmIConnectedTo(); break;
                         }
                     }
                     break;

@@ -204,8 +204,8 @@ namespace PrisaBex
         public override string textIdentifierForErrorMsg()
         {
             return "Pipe " + (TPDocumentWriter.Empty(name) ? inventoryID : name) +
-                " from " + connectionPoints[0].whatAmIConectedTo() +
-                " to " + connectionPoints[1].whatAmIConectedTo();
+                " from " + connectionPoints[0].whatAmIConnectedTo() +
+                " to " + connectionPoints[1].whatAmIConnectedTo();
         }
 
         #region Editing

@@ -475,10 +475,10 @@ namespace PrisaBex
 		/// Uses a throwaway grid at the origin just to measure. The width is in WIDTH_ units and
 		/// the height is FONT_BASED_DETAIL_HEIGHT per line.
 		/// </summary>
-		public static System.Drawing.Size calculateSPOLSize(PrisaBexDocument doc)
+		public static System.Drawing.Size calculateSOPLSize(PrisaBexDocument doc)
 		{
-			TPPipeSOPLGrid spol = new TPPipeSOPLGrid(doc, new NP3D.Point3D(0, 0, 0));
-			System.Drawing.Size size = new System.Drawing.Size(spol.calculateWidth(), FONT_BASED_DETAIL_HEIGHT * spol.calculateNumberOfLines());
+			TPPipeSOPLGrid sopl = new TPPipeSOPLGrid(doc, new NP3D.Point3D(0, 0, 0));
+			System.Drawing.Size size = new System.Drawing.Size(sopl.calculateWidth(), FONT_BASED_DETAIL_HEIGHT * sopl.calculateNumberOfLines());
 			return size;
 		}
 	}

@@ -217,25 +217,25 @@ namespace PrisaBex
 				input = input.Replace("∑", "Sum");
 
 				bool mustQuote = false;
-				bool mustSheild = false;
+				bool mustShield = false;
 
 				int i;
 				// Stops scanning once both a quote and a comma have been seen.
-				for (i = 0; i < input.Length && (mustQuote == false || mustSheild == false); i++)
+				for (i = 0; i < input.Length && (mustQuote == false || mustShield == false); i++)
 				{
 					char ch = input[i];
 					if (ch == '"')
-						mustSheild = true;
+						mustShield = true;
 					else if (ch == ',')
 						mustQuote = true;
 				}
 
-				if (mustSheild)
+				if (mustShield)
 				{
 					input = input.Replace("\"", "\"\"");
 				}
 
-				if (mustSheild || mustQuote)
+				if (mustShield || mustQuote)
 
 				{
 					return "\"" + input + "\"";

@@ -770,7 +770,7 @@ namespace PrisaBex
 							newLabel.height = 500;
 					}
 					MainForm.actionManager.RecordAction(
-						new DwgLabelUdateAction(owner.owner, labelDialog.workingLabel, newLabel));
+						new DwgLabelUpdateAction(owner.owner, labelDialog.workingLabel, newLabel));
 					(owner.owner).setMenuEnables();
 					// The dialog does not close itself, so it is closed here on both OK and
 					// Cancel.

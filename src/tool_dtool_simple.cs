@@ -584,14 +584,14 @@ namespace PrisaBex
 			} else  if (gotFirstPoint) {
 				Point p2start = worldCamera.point2DFromPoint3D(newObject.startPoint).asPoint;
 				Point here = new Point (e.X, e.Y);
-				int thresHold = MOUSE_UP_HYSTERESIS;
+				int threshold = MOUSE_UP_HYSTERESIS;
 				int xoffset = Math.Abs(here.X - p2start.X);
 				int yoffset = Math.Abs(here.Y - p2start.Y);
 				
 				// Within the threshold in both axes the release counts as the first click and the
 				// pipe waits for a second one. For example, moving 5 right and 6 down does
 				// nothing.
-				if ((xoffset > thresHold) || (yoffset > thresHold)) {
+				if ((xoffset > threshold) || (yoffset > threshold)) {
 					pdt = TPPipeObject.PipeDrawingTypes.PDTDirect;
 					if ((Control.ModifierKeys & (Keys.Shift | Keys.Control)) == 0) pdt = TPPipeObject.PipeDrawingTypes.PDTInDirect;
 					else if ((Control.ModifierKeys & Keys.Control) != 0) pdt = TPPipeObject.PipeDrawingTypes.PDTOrthogonal;
