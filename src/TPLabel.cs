@@ -435,7 +435,7 @@ namespace PrisaBex
 
             //find out what size the font should be scaled to
             TPDisplayInfo di;
-            TPDisplayInfoUnit defaultFont = null;
+            TPDisplayInfoUnit labelDefaults = null;
             if( owner.doc != null )
                 di = owner.doc.displayDefaults;
             else {
@@ -444,22 +444,22 @@ namespace PrisaBex
                 di = new TPDisplayInfo();
                 di.generateDefaultInfo();
             }
-            di.unitsByType.TryGetValue( owner.labelType, out defaultFont );
+            di.unitsByType.TryGetValue( owner.labelType, out labelDefaults );
 
             // This must pick the size the same way drawMe does, or the measured outline will not
             // match the drawn text and hit testing will miss.
-            printFontSize = ( defaultFont != null && this.fontSize == 12.0f ) ?
-                defaultFont.labelFontSize : fontSize;
+            printFontSize = ( labelDefaults != null && this.fontSize == 12.0f ) ?
+                labelDefaults.labelFontSize : fontSize;
 			Point projectMe = drawLocation( c );
             //use h,&w->outline...
             printFontSize *= TPDrawingSurface.fontScaling; 
 
 			Font measureFont = new Font( this.fontFamilyName, printFontSize * c.displayScaling( offsetFromOwner ) * 15.0f, this.fontStyle );
-			Size cstrRet = TextRenderer.MeasureText( composeText( defaultFont ), measureFont );
+			Size textSize = TextRenderer.MeasureText( composeText( labelDefaults ), measureFont );
 			measureFont.Dispose();
 			// The outline's top-left is the projected draw location and its size is the measured
 			// text. onObject, intersect and drawIfSelected all rely on this cached rectangle.
-			outline = new Rectangle( projectMe, cstrRet );
+			outline = new Rectangle( projectMe, textSize );
         }
 
         /// <summary>
@@ -490,20 +490,20 @@ namespace PrisaBex
         /// Data conversion, this label will represent its design element.
         /// </summary>
         public TTPropertyBase generatePropertyRepresentation( bool save ) {
-            TTLabelProperties cstrRet = new TTLabelProperties();
+            TTLabelProperties labelProps = new TTLabelProperties();
 
-            cstrRet.represents = this;
-            cstrRet.labelVisible = visible;
-            cstrRet.fontName = fontFamilyName;
-            cstrRet.fontSize = fontSize;
-            cstrRet.isBold = ( fontStyle & FontStyle.Bold ) == 0 ? false : true;
-            cstrRet.isItalic = ( fontStyle & FontStyle.Italic ) == 0 ? false : true;
+            labelProps.represents = this;
+            labelProps.labelVisible = visible;
+            labelProps.fontName = fontFamilyName;
+            labelProps.fontSize = fontSize;
+            labelProps.isBold = ( fontStyle & FontStyle.Bold ) == 0 ? false : true;
+            labelProps.isItalic = ( fontStyle & FontStyle.Italic ) == 0 ? false : true;
 
             // updateFromPropertyRepresentation reads propertyRepresentation. It therefore needs an
             // earlier call with save true, or an assignment to that property.
             if( save )
-                this.propertyRepresentation = cstrRet;
-            return cstrRet;
+                this.propertyRepresentation = labelProps;
+            return labelProps;
         }
 
         /// <summary>

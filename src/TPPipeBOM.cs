@@ -135,7 +135,7 @@ protected int composeGrid(Graphics g, NP3D.Camera c,
     List<KeyValuePair<string, float>> summs,
     int stdBoxHeight, Rectangle imageRect)
 {
-    int numBlanks = 0;
+    int numLines = 0;
     TPDisplayInfo map = doc.displayDefaults;
 
     pipeList.Clear();
@@ -384,10 +384,10 @@ protected int composeGrid(Graphics g, NP3D.Camera c,
             imageRect.Y += lhSized;
             // The title row is twice the standard height, so it counts as 2 lines. drawMe uses the
             // total to place the disclaimer below the grid.
-            numBlanks += (lhSized / stdBoxHeight);//i need to know the # of extra rows (BOMS are taller)
+            numLines += (lhSized / stdBoxHeight);//i need to know the # of extra rows (BOMS are taller)
         }
     }//go back for the next pipe segment
-    return numBlanks;
+    return numLines;
 }
 
 public override int calculateWidth()

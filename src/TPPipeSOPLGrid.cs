@@ -134,9 +134,9 @@ namespace PrisaBex
 						titleGridFormat.Alignment = System.Drawing.StringAlignment.Center;
 					else
 						titleGridFormat.Alignment = System.Drawing.StringAlignment.Near;
-					bool verticallyCentered = false;
+					bool isTitle = false;
 					bool hasUnderlining = false;
-					String titleCell = "";
+					String cellContent = "";
 					// Resetting the width to zero means a hidden column draws nothing, and the
 					// cursor move at the end of the cell adds nothing.
 					realestateRect.Size = new System.Drawing.Size(0, rowHeight);
@@ -160,13 +160,13 @@ namespace PrisaBex
 								{
 									case RowType.RT_Title:
 										titleGridFormat.Alignment = System.Drawing.StringAlignment.Near;
-										titleCell = "\r\nID";
+										cellContent = "\r\nID";
 										break;
 									case RowType.RT_PipeDetail:
 										if (TPDocumentWriter.Empty(pipe.name))
-											titleCell = pipe.inventoryID;
+											cellContent = pipe.inventoryID;
 										else
-											titleCell = pipe.name;
+											cellContent = pipe.name;
 										break;
 								}
 							}
@@ -180,10 +180,10 @@ namespace PrisaBex
 								switch (r)
 								{
 									case RowType.RT_Title:
-										titleCell = "\r\nType";
+										cellContent = "\r\nType";
 										break;
 									case RowType.RT_PipeDetail:
-										titleCell = tPipe.BOMLegend;
+										cellContent = tPipe.BOMLegend;
 										break;
 								}
 							}
@@ -197,11 +197,11 @@ namespace PrisaBex
 								switch (r)
 								{
 									case RowType.RT_Title:
-										titleCell = "\r\nLength";
+										cellContent = "\r\nLength";
 										break;
 									case RowType.RT_PipeDetail:
 										titleGridFormat.Alignment = System.Drawing.StringAlignment.Far;
-										titleCell = pipe.length.ToString() + "'";
+										cellContent = pipe.length.ToString() + "'";
 										totalLength += pipe.length;
 										break;
 								}
@@ -216,11 +216,11 @@ namespace PrisaBex
 								switch (r)
 								{
 									case RowType.RT_Title:
-										titleCell = "Load\r\n(MBTU)";
+										cellContent = "Load\r\n(MBTU)";
 										break;
 									case RowType.RT_PipeDetail:
 										titleGridFormat.Alignment = System.Drawing.StringAlignment.Far;
-										titleCell = pipe.workingLoad.ToString();
+										cellContent = pipe.workingLoad.ToString();
 										break;
 								}
 							}
@@ -234,11 +234,11 @@ namespace PrisaBex
 								switch (r)
 								{
 									case RowType.RT_Title:
-										titleCell = "\r\nSize";
+										cellContent = "\r\nSize";
 										break;
 									case RowType.RT_PipeDetail:
 										titleGridFormat.Alignment = System.Drawing.StringAlignment.Far;
-										titleCell = pipe.diameterForLabel;
+										cellContent = pipe.diameterForLabel;
 										// Fixed-size pipes (not flowAdjustable) are drawn with the
 										// underline flag. The same condition adds the note line
 										// under the grid.
@@ -256,7 +256,7 @@ namespace PrisaBex
 								switch (r)
 								{
 									case RowType.RT_Title:
-										titleCell = "Drop/ft.\r\nW.C.";
+										cellContent = "Drop/ft.\r\nW.C.";
 										break;
 									case RowType.RT_PipeDetail:
 										float dropAmount = 0;
@@ -265,7 +265,7 @@ namespace PrisaBex
 										// dividing by zero.
 										if (pipe.length != 0)
 											dropAmount = pipe.sectionPressureDrop / pipe.length;
-										titleCell = dropAmount.ToString("F4");
+										cellContent = dropAmount.ToString("F4");
 										break;
 								}
 							}
@@ -279,11 +279,11 @@ namespace PrisaBex
 								switch (r)
 								{
 									case RowType.RT_Title:
-										titleCell = "Section\r\nDrop W.C.";
+										cellContent = "Section\r\nDrop W.C.";
 										break;
 									case RowType.RT_PipeDetail:
 										titleGridFormat.Alignment = System.Drawing.StringAlignment.Far;
-										titleCell = pipe.sectionPressureDrop.ToString("F3");
+										cellContent = pipe.sectionPressureDrop.ToString("F3");
 										break;
 								}
 							}
@@ -297,14 +297,14 @@ namespace PrisaBex
 								switch (r)
 								{
 									case RowType.RT_Title:
-										titleCell = "Start\r\nW.C.";
+										cellContent = "Start\r\nW.C.";
 										break;
 									case RowType.RT_PipeDetail:
 										titleGridFormat.Alignment = System.Drawing.StringAlignment.Far;
 										if (supplierSexedCP != null)
-											titleCell = supplierSexedCP.soplPressure.ToString("F3");
+											cellContent = supplierSexedCP.soplPressure.ToString("F3");
 										else
-											titleCell = "--";
+											cellContent = "--";
 										break;
 								}
 							}
@@ -318,14 +318,14 @@ namespace PrisaBex
 								switch (r)
 								{
 									case RowType.RT_Title:
-										titleCell = "End\r\nW.C.";
+										cellContent = "End\r\nW.C.";
 										break;
 									case RowType.RT_PipeDetail:
 										titleGridFormat.Alignment = System.Drawing.StringAlignment.Far;
 										if (consumerSexedCP != null)
-											titleCell = consumerSexedCP.soplPressure.ToString("F3");
+											cellContent = consumerSexedCP.soplPressure.ToString("F3");
 										else
-											titleCell = "--";
+											cellContent = "--";
 										break;
 								}
 							}
@@ -339,7 +339,7 @@ namespace PrisaBex
 								switch (r)
 								{
 									case RowType.RT_Title:
-										titleCell = "\r\nSource";
+										cellContent = "\r\nSource";
 										break;
 									case RowType.RT_PipeDetail:
 										String fromPipeName = "";
@@ -361,13 +361,13 @@ namespace PrisaBex
 										}
 										else if (pipe.pressureSource != null && pipe.pressureSource.objectType == TPBaseObject.EvteDexTypes.TPT_Pipe)
 										{
-											TPPipeObject liftmaster = (TPPipeObject)pipe.pressureSource;
-											if (TPDocumentWriter.Empty(liftmaster.name))
-												fromPipeName = liftmaster.inventoryID;
+											TPPipeObject sourcePipe = (TPPipeObject)pipe.pressureSource;
+											if (TPDocumentWriter.Empty(sourcePipe.name))
+												fromPipeName = sourcePipe.inventoryID;
 											else
-												fromPipeName = liftmaster.name;
+												fromPipeName = sourcePipe.name;
 										}
-										titleCell = fromPipeName;
+										cellContent = fromPipeName;
 										break;
 								}
 							}
@@ -376,15 +376,15 @@ namespace PrisaBex
 					// CSV mode writes each cell followed by a comma. The trailing comma is removed
 					// when the row ends.
 					if (CSVContents != null)
-						CSVContents.Append(FormatCSV(titleCell) + ",");
+						CSVContents.Append(FormatCSV(cellContent) + ",");
 					else if (realestateRect.Size.Width > 0)
 					{
 						CellKind k = CellKind.CK_Normal;
 						if (drawAlert)
 							k = CellKind.CK_Alertish;
-						else if (r == RowType.RT_Title || verticallyCentered)
+						else if (r == RowType.RT_Title || isTitle)
 							k = CellKind.CK_Titleish;
-						drawCell(g, c, titleCell, realestateRect, titleGridFormat, k, hasUnderlining);
+						drawCell(g, c, cellContent, realestateRect, titleGridFormat, k, hasUnderlining);
 					}
 					// Moves to the next cell. A hidden column has width zero and leaves the cursor
 					// where it is.

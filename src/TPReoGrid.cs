@@ -127,7 +127,7 @@ namespace PrisaBex
 			float fontSize = 12.0f;
 			Brush cellBrush;
 			Pen cellPen;
-			FontStyle unBoldStyle;
+			FontStyle cellFontStyle;
 
 			switch (cellish)
 			{
@@ -135,14 +135,14 @@ namespace PrisaBex
 					{
 						cellBrush = new SolidBrush(Color.FromArgb(255, 220, 220, 220));
 						cellPen = new Pen(Color.FromArgb(255, 0, 0, 0));
-						unBoldStyle = FontStyle.Bold;
+						cellFontStyle = FontStyle.Bold;
 					}
 					break;
 				case CellKind.CK_Alertish:
 					{
 						cellBrush = new SolidBrush(Color.FromArgb(255, 255, 0, 0));
 						cellPen = new Pen(Color.FromArgb(255, 255, 255, 255));
-						unBoldStyle = FontStyle.Regular;
+						cellFontStyle = FontStyle.Regular;
 					}
 					break;
 
@@ -152,7 +152,7 @@ namespace PrisaBex
 						cellBrush = new SolidBrush(Color.FromArgb(255, 220, 220, 220));
 						cellPen = new Pen(Color.FromArgb(255, 0, 0, 0));
 
-						unBoldStyle = FontStyle.Bold;
+						cellFontStyle = FontStyle.Bold;
 
 						// Pushes the text down by three font units, scaled by the same factor as
 						// the font, below the cell's top edge.
@@ -164,7 +164,7 @@ namespace PrisaBex
 					{
 						cellBrush = new SolidBrush(Color.FromArgb(255, 255, 255, 255));
 						cellPen = new Pen(Color.FromArgb(255, 0, 0, 0));
-						unBoldStyle = FontStyle.Regular;
+						cellFontStyle = FontStyle.Regular;
 					}
 					break;
 			}
@@ -173,13 +173,13 @@ namespace PrisaBex
 
 			cellPen.Width = 1.0f;
 			if (boldIt)
-				unBoldStyle = unBoldStyle | FontStyle.Bold;
+				cellFontStyle = cellFontStyle | FontStyle.Bold;
 
 			// Point size is base × fontScaling × scale × displayScaling × 15. With a 12 base,
 			// fontScaling 1, scale 0.1 and displayScaling 0.5 that is 12 × 0.1 × 0.5 × 15 = 9.
 			fontSize *= TPDrawingSurface.fontScaling;
 			Font cellFont = new Font("Microsoft Sans Serif",
-				(float)(fontSize * this.scale * c.displayScaling(this.placePoint) * 15.0f), unBoldStyle);
+				(float)(fontSize * this.scale * c.displayScaling(this.placePoint) * 15.0f), cellFontStyle);
 
 			// Moves text holding the sum sign up one pixel and makes its box one pixel taller.
 			if (text.Contains("∑") == true)
@@ -422,9 +422,9 @@ namespace PrisaBex
 
 			// The size here comes from this grid's own layout, as calcOutlineAtCamera uses it. The
 			// extra half on both axes matches the 1.5 divisor in the scale formulas below.
-			Size hit = new Size(this.calculateWidth(), FONT_BASED_DETAIL_HEIGHT * this.calculateNumberOfLines());
+			Size unscaledSize = new Size(this.calculateWidth(), FONT_BASED_DETAIL_HEIGHT * this.calculateNumberOfLines());
 
-			Size calcSize = hit;
+			Size calcSize = unscaledSize;
 
 			calcSize.Width += calcSize.Width / 2;
 			calcSize.Height += calcSize.Height / 2;
@@ -451,8 +451,8 @@ namespace PrisaBex
 
 						//set the new scale based on user moved loc in the window
 
-						float xScale = (thatLoc.X - savLoc.X) / (((float)hit.Width) * 1.5f * (c.zoom * 10.0f));
-						float yScale = (thatLoc.Y - savLoc.Y) / (((float)hit.Height) * 1.5f * (c.zoom * 10.0f));
+						float xScale = (thatLoc.X - savLoc.X) / (((float)unscaledSize.Width) * 1.5f * (c.zoom * 10.0f));
+						float yScale = (thatLoc.Y - savLoc.Y) / (((float)unscaledSize.Height) * 1.5f * (c.zoom * 10.0f));
 
 						if (yScale > xScale)
 							xScale = yScale;
@@ -477,8 +477,8 @@ namespace PrisaBex
 
 						//set the new scale based on user moved loc in the window
 
-						float xScale = (thatLoc.X - savLoc.X) / (((float)hit.Width) * 1.5f * (c.zoom * 10.0f));
-						float yScale = (thatLoc.Y - savLoc.Y) / (((float)hit.Height) * 1.5f * (c.zoom * 10.0f));
+						float xScale = (thatLoc.X - savLoc.X) / (((float)unscaledSize.Width) * 1.5f * (c.zoom * 10.0f));
+						float yScale = (thatLoc.Y - savLoc.Y) / (((float)unscaledSize.Height) * 1.5f * (c.zoom * 10.0f));
 
 						if (yScale > xScale)
 							xScale = yScale;
@@ -500,8 +500,8 @@ namespace PrisaBex
 
 						//set the new scale based on user moved loc in the window
 
-						float xScale = (handleAt.X - opposite.X) / (((float)hit.Width) * 1.5f * (c.zoom * 10.0f));
-						float yScale = (opposite.Y - handleAt.Y) / (((float)hit.Height) * 1.5f * (c.zoom * 10.0f));
+						float xScale = (handleAt.X - opposite.X) / (((float)unscaledSize.Width) * 1.5f * (c.zoom * 10.0f));
+						float yScale = (opposite.Y - handleAt.Y) / (((float)unscaledSize.Height) * 1.5f * (c.zoom * 10.0f));
 
 						if (yScale > xScale)
 							xScale = yScale;
@@ -517,17 +517,17 @@ namespace PrisaBex
 					break;
 				case HitPoints.HP_BotLeft:
 					{
-						Point handleAt = new Point(pt.X + calcSize.Width, pt.Y);  //opposite corner to the handle the user moves
+						Point opposite = new Point(pt.X + calcSize.Width, pt.Y);  //opposite corner to the handle the user moves
 
-						Point opposite = new Point(pt.X, pt.Y + calcSize.Height);
-						Point3D handleRelLoc = c.point3DBackFromPoint2D(new NP3D.Point2D(handleAt.X, handleAt.Y), 0.0f); //anchor to TR corner of image for scaling
+						Point handleAt = new Point(pt.X, pt.Y + calcSize.Height);
+						Point3D oppositeRelLoc = c.point3DBackFromPoint2D(new NP3D.Point2D(opposite.X, opposite.Y), 0.0f); //anchor to TR corner of image for scaling
 
-						opposite = newLocInWindow;
+						handleAt = newLocInWindow;
 
 						//set the new scale based on user moved loc in the window
 
-						float xScale = (handleAt.X - opposite.X) / (((float)hit.Width) * 1.5f * (c.zoom * 10.0f));
-						float yScale = (opposite.Y - handleAt.Y) / (((float)hit.Height) * 1.5f * (c.zoom * 10.0f));
+						float xScale = (opposite.X - handleAt.X) / (((float)unscaledSize.Width) * 1.5f * (c.zoom * 10.0f));
+						float yScale = (handleAt.Y - opposite.Y) / (((float)unscaledSize.Height) * 1.5f * (c.zoom * 10.0f));
 
 						if (yScale > xScale)
 							xScale = yScale;
@@ -536,7 +536,7 @@ namespace PrisaBex
 							xScale = this.scale;
 
 						// The top edge stays fixed, so only x moves.
-						this.placePoint.x = ((this.placePoint.x - handleRelLoc.x) / this.scale) * xScale + handleRelLoc.x;
+						this.placePoint.x = ((this.placePoint.x - oppositeRelLoc.x) / this.scale) * xScale + oppositeRelLoc.x;
 
 						this.scale = xScale;
 					}
