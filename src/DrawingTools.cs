@@ -698,7 +698,7 @@ namespace PrisaBex
                 newFitting.objectLabel = new TPLabel(newFitting);
                 Point labelInit = newFitting.initialLabelOffset();
                 // The label offset is scaled by 10. For example, (3,-2) becomes (30,-20,0).
-                newFitting.objectLabel.offsetFromOwner = new Point3D((float)(labelInit.X * 10f), (float)(labelInit.Y * 10f), 0);
+                newFitting.objectLabel.offsetFromOwner = new Point3D(labelInit.X * 10f, labelInit.Y * 10f, 0);
                 newFitting.objectLabel.visible = true;
 
             newFitting.calcOutlineAtCamera(worldCamera);
@@ -710,8 +710,8 @@ namespace PrisaBex
             connWeveSnappedFrom = owner.hitConnection(newFitting, out connWereSnappedTo);
             if (connWeveSnappedFrom != null)
             {
-                Point3D travelVector = new Point3D((float)(connWereSnappedTo.connection.x - connWeveSnappedFrom.connection.x),
-                                                (float)(connWereSnappedTo.connection.y - connWeveSnappedFrom.connection.y), 0.0f);
+                Point3D travelVector = new Point3D(connWereSnappedTo.connection.x - connWeveSnappedFrom.connection.x,
+                                                connWereSnappedTo.connection.y - connWeveSnappedFrom.connection.y, 0.0f);
                 newFitting.moveBy(travelVector, worldCamera);
 
                 //Filter out the connection point we snapped to because we don't need to 
@@ -780,8 +780,8 @@ namespace PrisaBex
                     connWeveSnappedFrom = owner.hitConnection(newObject, out connWereSnappedTo);
                     if (connWeveSnappedFrom != null)
                     {
-                        Point3D travelVector = new Point3D((float)(connWereSnappedTo.connection.x - connWeveSnappedFrom.connection.x),
-                                                        (float)(connWereSnappedTo.connection.y - connWeveSnappedFrom.connection.y), 0.0f);
+                        Point3D travelVector = new Point3D(connWereSnappedTo.connection.x - connWeveSnappedFrom.connection.x,
+                                                        connWereSnappedTo.connection.y - connWeveSnappedFrom.connection.y, 0.0f);
                         newObject.moveBy(travelVector, worldCamera);
                     }
 

@@ -120,7 +120,7 @@ namespace PrisaBex
 			u.drawingSize = (string)this.drawingSize.Clone();
 			u.rev = (string)this.rev.Clone();
 
-			return (Object)u;
+			return u;
 		}
 
 		//	MARK: settings
@@ -173,7 +173,7 @@ namespace PrisaBex
 			XmlElement root = doc.DocumentElement;
 			doc.InsertBefore(dec, root);
 
-			XmlElement tpdesignInfoElem = (XmlElement)doc.CreateElement("designInformation");
+			XmlElement tpdesignInfoElem = doc.CreateElement("designInformation");
 
 			TPDocumentWriter.AddAttributeToElement(doc, tpdesignInfoElem, "version", "1.0.0");
 
@@ -218,9 +218,7 @@ namespace PrisaBex
 
 			// The date is always written in the invariant culture's format, which is the format
 			// TryParse expects on load, wherever the file is opened.
-			string ddSt = designDate.ToString(CultureInfo.InvariantCulture);
-
-			TPDocumentWriter.AddAttributeToElement(doc, baseElement, "designDate", ddSt);
+			TPDocumentWriter.AddAttributeToElement(doc, baseElement, "designDate", designDate.ToString(CultureInfo.InvariantCulture));
 
 			if (!TPDocumentWriter.Empty(this.jobNumber))
 				TPDocumentWriter.AddAttributeToElement(doc, baseElement, "jobNumber", this.jobNumber);

@@ -39,7 +39,7 @@ namespace PrisaBex
 				t.unitsByType.Add(kv.Key, newunit);
 			}
 
-			return (Object)t;
+			return t;
 		}
 
 		//	MARK: GENERATE DFEFAULT INFO

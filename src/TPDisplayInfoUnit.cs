@@ -108,7 +108,7 @@ namespace PrisaBex
 			foreach (TPDisplayTidbit zt in this.tidbits)
 				t.tidbits.Add(zt);
 
-			return (Object)t;
+			return t;
 		}
 
 		/// <summary>

@@ -478,8 +478,7 @@ namespace PrisaBex
 		public static System.Drawing.Size calculateSOPLSize(PrisaBexDocument doc)
 		{
 			TPPipeSOPLGrid sopl = new TPPipeSOPLGrid(doc, new NP3D.Point3D(0, 0, 0));
-			System.Drawing.Size size = new System.Drawing.Size(sopl.calculateWidth(), FONT_BASED_DETAIL_HEIGHT * sopl.calculateNumberOfLines());
-			return size;
+			return new System.Drawing.Size(sopl.calculateWidth(), FONT_BASED_DETAIL_HEIGHT * sopl.calculateNumberOfLines());
 		}
 	}
 }

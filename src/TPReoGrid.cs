@@ -179,7 +179,7 @@ namespace PrisaBex
 			// fontScaling 1, scale 0.1 and displayScaling 0.5 that is 12 × 0.1 × 0.5 × 15 = 9.
 			fontSize *= TPDrawingSurface.fontScaling;
 			Font cellFont = new Font("Microsoft Sans Serif",
-				(float)(fontSize * this.scale * c.displayScaling(this.placePoint) * 15.0f), cellFontStyle);
+				fontSize * this.scale * c.displayScaling(this.placePoint) * 15.0f, cellFontStyle);
 
 			// Moves text holding the sum sign up one pixel and makes its box one pixel taller.
 			if (text.Contains("∑") == true)

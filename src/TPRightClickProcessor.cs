@@ -137,7 +137,7 @@ namespace PrisaBex
 					// the report. Because the type has changed, the SOPL check that follows does
 					// not run for a pipe found in the B.O.M., and the Size submenu is added for
 					// it.
-					TPPipeObject pipeHit = ((TPReoGrid)(object)foundObject).onPipeLine(selectDownPoint, owner.worldCamera);
+					TPPipeObject pipeHit = ((TPReoGrid)foundObject).onPipeLine(selectDownPoint, owner.worldCamera);
 					if (pipeHit != null)
 					{
 						wereDoingAPipeReportClick = true;
@@ -154,7 +154,7 @@ namespace PrisaBex
 
 				if (foundObject.objectType == TPBaseObject.EvteDexTypes.TPT_SOPLRpt)
 				{
-					TPPipeObject pipeHit = ((TPReoGrid)(object)foundObject).onPipeLine(selectDownPoint, owner.worldCamera);
+					TPPipeObject pipeHit = ((TPReoGrid)foundObject).onPipeLine(selectDownPoint, owner.worldCamera);
 					if (pipeHit != null)
 					{
 						wereDoingAPipeReportClick = true;
@@ -345,7 +345,7 @@ namespace PrisaBex
 		{
 			Size aSize;
 			TracApplianceObject anApp = (TracApplianceObject)(((ToolStripMenuItem)sender).Tag);
-			aSize = new Size((((int)anApp.imageWidth)), ((int)anApp.imageHeight));
+			aSize = new Size((int)anApp.imageWidth, (int)anApp.imageHeight);
 			// An appliance with no image creates nothing and opens no dialog.
 			if (anApp.image != null)
 			{
@@ -353,8 +353,8 @@ namespace PrisaBex
 				newAppliance.applianceKind = anApp.kind;
 				newAppliance.placePoint = owner.worldCamera.point3DBackFromPoint2D(new Point2D(selectDownPoint.X, selectDownPoint.Y), 0);
 				newAppliance.representation = anApp.image;
-				newAppliance.repWidth = (int)(aSize.Width);
-				newAppliance.repHeight = (int)(aSize.Height);
+				newAppliance.repWidth = aSize.Width;
+				newAppliance.repHeight = aSize.Height;
 				newAppliance.setInitialScale();
 				// The serial is handed out before the load dialog opens, so a cancel must give it
 				// back with returnSerial.

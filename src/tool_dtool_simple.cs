@@ -154,7 +154,7 @@ namespace PrisaBex
 			if (!panStart) return;
 			// Offset is saved plus mouse delta: saved (5,5), down at (100,100), now at (130,90)
 			// gives (35,-5).
-			NP3D.Point2D mouseOffset = new NP3D.Point2D((float)(e.X-downPoint.X), (float)(e.Y-downPoint.Y));
+			NP3D.Point2D mouseOffset = new NP3D.Point2D(e.X-downPoint.X, e.Y-downPoint.Y);
 			 worldCamera.offset.x = savedOffset.x + mouseOffset.x;
 			worldCamera.offset.y = savedOffset.y + mouseOffset.y;
 			// Screen outlines depend on the camera, so every object is recomputed on each move.
