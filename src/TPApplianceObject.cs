@@ -98,7 +98,7 @@ namespace PrisaBex
             if (doc.displayDefaults.unitsByType.TryGetValue(labelType, out unit))
                 scale = unit.objectScaleX100 / 100f;
             else
-                scale = 1f;
+                scale = DEFAULT_SCALE_VALUE;
         }
 
         public override bool createConnectionPoints()
