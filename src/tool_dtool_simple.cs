@@ -108,7 +108,7 @@ namespace PrisaBex
 			if (panStart) {
 				worldCamera.offset = savedOffset;
 				panStart = false;
-				foreach (TPBaseObject o in tracObjects) o.calcOutlineAtCamera(worldCamera);
+				owner.recalculateAllOutlines();
 				owner.Invalidate();
 			}
 		}		// resetTool
